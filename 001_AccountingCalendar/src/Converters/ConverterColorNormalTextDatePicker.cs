@@ -1,0 +1,58 @@
+using System;
+using System.Windows.Data;
+using System.Windows.Media;
+using Microsoft.Windows.Controls; //Обязательно, если в v: прописан  неймспейс: xmlns:v="clr-namespace:Microsoft.Windows.Controls;assembly=WPFToolkit"
+using System.Windows.Controls.Primitives;
+
+namespace AccountingCalendar.Converters
+{
+    /// <summary>
+    /// Takes three bound values: index 1 is the day number as text and index 2 the popup hosting
+    /// the calendar; index 0 is not read.
+    /// </summary>
+    [ValueConversion(typeof(String), typeof(Color))]
+    public class ConverterColorNormalTextDatePicker : IMultiValueConverter
+    {
+        public object Convert(object[] values, Type targetType, object parameter,
+            System.Globalization.CultureInfo culture)
+        {
+            try
+            {
+                Popup viw = values[2] as Popup;
+                if (viw != null)
+                {
+                    // Month and year come from the calendar's displayed month, since the day cell
+                    // only supplies its day number.
+                    Calendar clndr = (Calendar)viw.Child;
+
+                    int mnth = clndr.DisplayDate.Month;
+                    int year = clndr.DisplayDate.Year;
+
+                    // A day that does not exist in the displayed month makes the DateTime
+                    // constructor throw, which falls through to white.
+                    int day = Int32.Parse(values[1].ToString());
+
+                    DateTime dt = new DateTime(year, mnth, day);
+
+                    if (dt.DayOfWeek == DayOfWeek.Saturday || dt.DayOfWeek == DayOfWeek.Sunday)
+                    {
+                        return Colors.Red;
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                // Any bad input, such as a non-numeric day or a popup child that is not a
+                // Calendar, yields white instead of failing the binding.
+                return Colors.White;
+            }
+            return Colors.White;
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter,
+            System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}
