@@ -52,6 +52,7 @@ namespace AccountingCalendar.Database
                 // Builds the shared connection without opening it. Methods that use it open it and
                 // close it again in their own finally blocks.
                 Initialize(connectionString, password);
+                CreateTables();
             }
             catch (Exception)
             {
@@ -67,6 +68,49 @@ namespace AccountingCalendar.Database
             // while another call holds it open.
             connection = new SQLiteConnection($"Data Source={database};Version=3;Password={password};Read Only=False");
             connection.StateChange += Connection_StateChange;
+        }
+
+        /// <summary>
+        /// Creates the tables the other methods read and write where the database lacks them, as the
+        /// empty file shipped beside the executable does.
+        /// </summary>
+        private static void CreateTables()
+        {
+            try
+            {
+                connection.Open();
+
+                SQLiteCommand command = connection.CreateCommand();
+                command.CommandText =
+                    @"CREATE TABLE IF NOT EXISTS events (
+                        id INTEGER PRIMARY KEY AUTOINCREMENT,
+                        event_date TEXT NOT NULL,
+                        header_ua TEXT,
+                        header_ru TEXT,
+                        text_ua TEXT,
+                        text_ru TEXT,
+                        is_manually_added INTEGER NOT NULL DEFAULT 0,
+                        event_type INTEGER NOT NULL,
+                        event_repeat INTEGER NOT NULL,
+                        remind_date TEXT);
+                      CREATE TABLE IF NOT EXISTS tasks (
+                        id INTEGER PRIMARY KEY AUTOINCREMENT,
+                        name TEXT,
+                        task_type INTEGER NOT NULL,
+                        date_complete TEXT,
+                        comment TEXT,
+                        is_completed INTEGER);
+                      CREATE TABLE IF NOT EXISTS holidays (
+                        id INTEGER PRIMARY KEY AUTOINCREMENT,
+                        date TEXT NOT NULL,
+                        header_ua TEXT,
+                        header_ru TEXT);";
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                connection.Close();
+            }
         }
 
         private static void Connection_StateChange(object sender, StateChangeEventArgs e)

@@ -6,6 +6,7 @@ namespace AccountingCalendar.Models
     public enum ControlMode
     {
         Add,
-        Edit
+        Edit,
+        View
     }
 }

@@ -1,4 +1,3 @@
-using AccountingCalendar.Infrastructures;
 using System;
 
 namespace AccountingCalendar.Models {

@@ -47,6 +47,7 @@ namespace AccountingCalendar.UserControls
                 if(item.Equals(App.Language))
                     cmbLanguage.SelectedItem = cmbItem;
             }
+
         }
 
         /// <summary>
@@ -59,7 +60,7 @@ namespace AccountingCalendar.UserControls
             // Each item carries its culture in Tag, as set up in the constructor.
             App.Language = (cmbLanguage.SelectedItem as ComboBoxItem).Tag as CultureInfo;
 
-            Triggers.RaiseAppLanguageChanged(App.Language);
+            AccountingCalendar.Triggers.RaiseAppLanguageChanged(App.Language);
         }
 
         /// <summary>
@@ -258,7 +259,7 @@ namespace AccountingCalendar.UserControls
 
                             // Raised after the calendar has been refreshed, inside the queued
                             // call.
-                            Triggers.RaiseColorMainElementsChanged(newColor);
+                            AccountingCalendar.Triggers.RaiseColorMainElementsChanged(newColor);
                         }), new object[0]);
             }
         }
@@ -298,7 +299,7 @@ namespace AccountingCalendar.UserControls
                             System.Threading.Thread.CurrentThread.CurrentUICulture = App.Language;
                             MainWindow.Instance.Calendar.DisplayDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
 
-                            Triggers.RaiseColorHighlightChanged(newColor);
+                            AccountingCalendar.Triggers.RaiseColorHighlightChanged(newColor);
                         }), new object[0]);
             }
         }

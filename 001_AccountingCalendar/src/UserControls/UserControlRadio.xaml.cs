@@ -46,7 +46,7 @@ namespace AccountingCalendar.UserControls
 
             // Static event subscription; nothing here unsubscribes, so the event keeps this
             // control reachable for as long as it is raised.
-            Triggers.ColorMainElementsChanged += Triggers_ColorMainElementsChanged;
+            AccountingCalendar.Triggers.ColorMainElementsChanged += Triggers_ColorMainElementsChanged;
         }
 
         void Triggers_ColorMainElementsChanged(System.Windows.Media.Color color)

@@ -11,7 +11,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using AccountingCalendar.Models;
 using AccountingCalendar.Windows;
-using AccountingCalendar.Helpers;
 using System.Globalization;
 using AccountingCalendar.Database;
 
@@ -76,7 +75,7 @@ namespace AccountingCalendar.UserControls
 
             // Subscribing to the static event lets the header and the category names follow a
             // language change.
-            AccountingCalendar.Helpers.Triggers.AppLanguageChanged += Triggers_AppLanguageChanged;
+            AccountingCalendar.Triggers.AppLanguageChanged += Triggers_AppLanguageChanged;
         }
 
         #region Смена языка

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Controls.Primitives;
+using AccountingCalendar.Database;
+using AccountingCalendar.Models;
+using AccountingCalendar.UserControls;
+
+namespace AccountingCalendar.Windows
+{
+    /// <summary>
+    /// The holidays and events from today through the next two weeks, day by day.
+    /// </summary>
+    public partial class TwoWeeksWindow : SideWindow
+    {
+        public TwoWeeksWindow(MainWindow main)
+        {
+            WindowMain = main;
+            InitializeComponent();
+        }
+
+        protected override ToggleButton Toggle
+        {
+            get { return WindowMain.btnTwoWeeks; }
+        }
+
+        public override void ShowContent()
+        {
+            DateTime today = DateTime.Today;
+            DateTime end = today.AddDays(14);
+            List<ModelEvent> events = DBConnect.GetEventsRange(today, end);
+
+            itemsControl.Items.Clear();
+            for (DateTime day = today; day <= end; day = day.AddDays(1))
+            {
+                foreach (ModelHoliday holiday in App.Holidays.Where(h => h.date.Date == day))
+                {
+                    itemsControl.Items.Add(new UserControlEventsItem(holiday));
+                }
+                foreach (ModelEvent modelEvent in events.Where(ev => ev.event_date.Date == day))
+                {
+                    itemsControl.Items.Add(new UserControlEventsItem(modelEvent));
+                }
+            }
+        }
+    }
+}
