@@ -84,6 +84,7 @@ namespace AccountingCalendar
             mouse = new MouseHook();
             Triggers.ColorMainElementsChanged += Triggers_ColorMainElementsChanged;
             mouse.MouseDown += Mouse_MouseDown;
+            mouse.MouseUp += Mouse_MouseUp;
             // Инициализация языков:
             LanguageChanged += App_LanguageChanged;
             // Добавить поддерживаемый язык:
@@ -141,6 +142,7 @@ namespace AccountingCalendar
                 System.Windows.MessageBox.Show(ex.Message);
             }
             mouse.MouseDown -= Mouse_MouseDown;
+            mouse.MouseUp -= Mouse_MouseUp;
             mouse.Stop();
         }
 

@@ -1,6 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Windows.Shapes;
+using AccountingCalendar.Properties;
 
 namespace AccountingCalendar
 {
@@ -34,6 +40,20 @@ namespace AccountingCalendar
                     GetLogicalChildCollection(depChild, logicalCollection);
                 }
             }
+        }
+
+        /// <summary>
+        /// Puts the saved background colour and picture into a window whose Background is a
+        /// VisualBrush over a Canvas holding a Rectangle, then an Image. A saved picture that is
+        /// gone leaves the colour alone.
+        /// </summary>
+        public static void ApplySavedBackground(Window window)
+        {
+            var canvas = (window.Background as VisualBrush).Visual as Canvas;
+            (canvas.Children[0] as Rectangle).Fill = new SolidColorBrush(Settings.Default.BackgroundColor);
+            string path = Settings.Default.BackgroundPath;
+            if (!string.IsNullOrEmpty(path) && File.Exists(path))
+                (canvas.Children[1] as Image).Source = new BitmapImage(new Uri(path, UriKind.Absolute));
         }
 
         public static void ShowHelp()

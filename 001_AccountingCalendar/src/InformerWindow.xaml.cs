@@ -263,7 +263,7 @@ namespace AccountingCalendar
                 var index = WindowMain.mainAreaBounds.WindowsOrder.IndexOf(this);
                 if (Stick == StickWindowEnum.Left)
                 {
-                    WindowMain.mainAreaBounds.Left += WindowMain.mainAreaBounds.WindowsOrder.Last().Left;
+                    WindowMain.mainAreaBounds.Left += this.Width;
                     WindowMain.mainAreaBounds.Top = WindowMain.mainAreaBounds.WindowsOrder.Last().Top;
                     WindowMain.mainAreaBounds.Width -= this.Width;
                     WindowMain.mainAreaBounds.WindowsOrder.Remove(this);

@@ -717,7 +717,7 @@ namespace AccountingCalendar.Database
                 command.ExecuteNonQuery();
                 var task = App.Tasks.Where(t => t.Id == modelTask.Id).FirstOrDefault();
                 if (task != null)
-                    task = modelTask;
+                    App.Tasks[App.Tasks.IndexOf(task)] = modelTask;
             }
             catch (SQLiteException ex)
             {

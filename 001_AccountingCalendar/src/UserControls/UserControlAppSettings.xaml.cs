@@ -48,6 +48,13 @@ namespace AccountingCalendar.UserControls
                     cmbLanguage.SelectedItem = cmbItem;
             }
 
+            // The pickers start at the saved colours. The main window does not exist yet, so their
+            // handlers only save the same colours again.
+            colorPickerBackColor.SelectedColor = Settings.Default.BackgroundColor;
+            colorPickerMainElementsColor.SelectedColor = Settings.Default.ColorMainElements;
+            colorPickerSelecting.SelectedColor = Settings.Default.ColorHighlight;
+            colorPickerHolidays.SelectedColor = Settings.Default.ColorHolidays;
+            colorPickerEvent.SelectedColor = Settings.Default.ColorEventCalendar;
         }
 
         /// <summary>

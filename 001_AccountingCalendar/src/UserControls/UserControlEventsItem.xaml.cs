@@ -156,10 +156,9 @@ namespace AccountingCalendar.UserControls
                         paragraph.Inlines.Add(run);
                         paragraph.LineHeight = 1;
                         paragraph.Margin = new Thickness(0);
-                        // The same paragraph is added once for every non-empty run. The first add
-                        // puts it in the document, and later adds of the same block would fail
-                        // because it already has a parent.
-                        if (!string.IsNullOrEmpty(run.Text))
+                        // The paragraph goes into the document with its first non-empty run; a
+                        // block that already has a parent can't be added again.
+                        if (!string.IsNullOrEmpty(run.Text) && paragraph.Parent == null)
                         {
                             txtContent.Document.Blocks.Add(paragraph);
                         }

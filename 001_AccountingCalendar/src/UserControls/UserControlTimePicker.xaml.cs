@@ -290,6 +290,14 @@ namespace AccountingCalendar.UserControls
                 pathClock.Fill = new SolidColorBrush(Colors.White);
         }
 
+        /// <summary>
+        /// The clock opens the popup with the hour and minute sliders.
+        /// </summary>
+        private void Grid_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            popup.IsOpen = true;
+        }
+
 
 
 

@@ -33,6 +33,7 @@ namespace AccountingCalendar.Windows
         public NotifyWindow()
         {
             InitializeComponent();
+            Functions.ApplySavedBackground(this);
             this.SourceInitialized += new EventHandler(NotifyWindow_SourceInitialized);
         }
        
@@ -297,7 +298,7 @@ namespace AccountingCalendar.Windows
 
                 if (MainWindow.Instance.btnTasks.IsChecked == true)
                 {
-                    MainWindow.Instance.TwoWeeksWindow.Visibility = Visibility.Visible;
+                    MainWindow.Instance.TasksWindow.Visibility = Visibility.Visible;
                 }
 
          
