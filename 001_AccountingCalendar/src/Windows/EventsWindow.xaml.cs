@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Controls.Primitives;
 using AccountingCalendar.Database;
 using AccountingCalendar.Models;
-using AccountingCalendar.UserControls;
 
 namespace AccountingCalendar.Windows
 {
@@ -12,9 +11,8 @@ namespace AccountingCalendar.Windows
     /// </summary>
     public partial class EventsWindow : SideWindow
     {
-        public EventsWindow(MainWindow main)
+        public EventsWindow(MainWindow main) : base(main)
         {
-            WindowMain = main;
             InitializeComponent();
         }
 
@@ -28,14 +26,7 @@ namespace AccountingCalendar.Windows
             DateTime date = (WindowMain.Calendar.SelectedDate ?? DateTime.Today).Date;
 
             itemsControl.Items.Clear();
-            foreach (ModelHoliday holiday in App.Holidays.Where(h => h.date.Date == date))
-            {
-                itemsControl.Items.Add(new UserControlEventsItem(holiday));
-            }
-            foreach (ModelEvent modelEvent in DBConnect.GetEvents().Where(ev => FallsOn(ev, date)))
-            {
-                itemsControl.Items.Add(new UserControlEventsItem(modelEvent));
-            }
+            AddDayItems(itemsControl, date, DBConnect.GetEvents().Where(ev => FallsOn(ev, date)));
         }
 
         /// <summary>

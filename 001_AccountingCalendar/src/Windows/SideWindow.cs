@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -7,6 +8,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
+using AccountingCalendar.Models;
+using AccountingCalendar.UserControls;
 
 namespace AccountingCalendar.Windows
 {
@@ -31,6 +34,11 @@ namespace AccountingCalendar.Windows
         public bool isAutoSize;
         private Point windowPosition;
 
+        protected SideWindow(MainWindow main)
+        {
+            WindowMain = main;
+        }
+
         /// <summary>
         /// MainWindow's toggle button that shows and hides this window.
         /// </summary>
@@ -40,6 +48,21 @@ namespace AccountingCalendar.Windows
         /// Fills the window; runs every time it is shown.
         /// </summary>
         public abstract void ShowContent();
+
+        /// <summary>
+        /// Adds to the list the holidays of the day, then the events given for it.
+        /// </summary>
+        protected static void AddDayItems(ItemsControl list, DateTime day, IEnumerable<ModelEvent> events)
+        {
+            foreach (ModelHoliday holiday in App.Holidays.Where(h => h.date.Date == day))
+            {
+                list.Items.Add(new UserControlEventsItem(holiday));
+            }
+            foreach (ModelEvent modelEvent in events)
+            {
+                list.Items.Add(new UserControlEventsItem(modelEvent));
+            }
+        }
 
         protected void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {

@@ -12,9 +12,8 @@ namespace AccountingCalendar.Windows
     /// </summary>
     public partial class TasksWindow : SideWindow
     {
-        public TasksWindow(MainWindow main)
+        public TasksWindow(MainWindow main) : base(main)
         {
-            WindowMain = main;
             InitializeComponent();
         }
 

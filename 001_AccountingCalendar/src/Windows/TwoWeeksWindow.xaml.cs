@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Controls.Primitives;
 using AccountingCalendar.Database;
 using AccountingCalendar.Models;
-using AccountingCalendar.UserControls;
 
 namespace AccountingCalendar.Windows
 {
@@ -13,9 +12,8 @@ namespace AccountingCalendar.Windows
     /// </summary>
     public partial class TwoWeeksWindow : SideWindow
     {
-        public TwoWeeksWindow(MainWindow main)
+        public TwoWeeksWindow(MainWindow main) : base(main)
         {
-            WindowMain = main;
             InitializeComponent();
         }
 
@@ -33,14 +31,7 @@ namespace AccountingCalendar.Windows
             itemsControl.Items.Clear();
             for (DateTime day = today; day <= end; day = day.AddDays(1))
             {
-                foreach (ModelHoliday holiday in App.Holidays.Where(h => h.date.Date == day))
-                {
-                    itemsControl.Items.Add(new UserControlEventsItem(holiday));
-                }
-                foreach (ModelEvent modelEvent in events.Where(ev => ev.event_date.Date == day))
-                {
-                    itemsControl.Items.Add(new UserControlEventsItem(modelEvent));
-                }
+                AddDayItems(itemsControl, day, events.Where(ev => ev.event_date.Date == day));
             }
         }
     }
