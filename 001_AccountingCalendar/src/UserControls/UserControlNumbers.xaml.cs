@@ -188,10 +188,11 @@ namespace AccountingCalendar.UserControls
                 {
                     this.txtEdit.Text = MaxValue.ToString("D2");
                 }
-                string hours = this.UserControlTimePicker.hours.txtEdit.Text.ToString();
-                string minutes = this.UserControlTimePicker.minutes.txtEdit.Text.ToString();
+                // A strip's text changes only while it is edited; a strip not in edit mode gives its Value.
+                string hours = this.UserControlTimePicker.hours.IsEditMode ? this.UserControlTimePicker.hours.txtEdit.Text : this.UserControlTimePicker.hours.Value.ToString("D2");
+                string minutes = this.UserControlTimePicker.minutes.IsEditMode ? this.UserControlTimePicker.minutes.txtEdit.Text : this.UserControlTimePicker.minutes.Value.ToString("D2");
 
-                // Shows the raw text of both fields; Value is updated only when both parse.
+                // Shows the raw text of the edited field; Value is updated only when both parse.
                 string time = hours + ":" + minutes;
                 this.UserControlTimePicker.txtValue.Text = time;
 

@@ -218,6 +218,7 @@ namespace AccountingCalendar.UserControls
             {
                 chkDateComplete.IsChecked = true;
                 dtpCompleteDate.SelectedDate = modelTask.DateComplete.Value;
+                userControlTimePicker.Value = new TimeSpan(modelTask.DateComplete.Value.Hour, modelTask.DateComplete.Value.Minute, 0);
             }
             txtComment.Text = modelTask.Comment;
             chkIsCompleted.IsChecked = modelTask.IsCompleted;

@@ -138,7 +138,9 @@ namespace AccountingCalendar.UserControls
 
         private void btnEdit_Click(object sender, RoutedEventArgs e)
         {
-            // The model is loaded before the editor is shown, so it never shows stale data.
+            // The form is cleared and the model loaded before the editor is shown, so it never
+            // shows stale data.
+            MainWindow.Instance.TasksWindow.userControlTaskEdit.ResetModel();
             MainWindow.Instance.TasksWindow.userControlTaskEdit.ShowModel(ModelTask);
             MainWindow.Instance.TasksWindow.ShowTaskEdit();
         }

@@ -15,6 +15,11 @@ namespace AccountingCalendar.Windows
         public TasksWindow(MainWindow main) : base(main)
         {
             InitializeComponent();
+            // Filled once: the task editors keep the rows in step, and a reminder expands its row.
+            foreach (ModelTask task in App.Tasks)
+            {
+                itemsControl.Items.Add(new UserControlTaskItem(task));
+            }
         }
 
         protected override ToggleButton Toggle
@@ -24,11 +29,7 @@ namespace AccountingCalendar.Windows
 
         public override void ShowContent()
         {
-            itemsControl.Items.Clear();
-            foreach (ModelTask task in App.Tasks)
-            {
-                itemsControl.Items.Add(new UserControlTaskItem(task));
-            }
+            // The rows are filled once, in the constructor.
         }
 
         private void btnAdd_Click(object sender, RoutedEventArgs e)
