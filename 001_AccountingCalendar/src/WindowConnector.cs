@@ -89,17 +89,14 @@ namespace AccountingCalendar {
                 MainWindow.Left = bounds0.Right - MainWindow.Width;
                 MainWindow.mainAreaBounds.Left = x;
             }
-            // Vertical snapping runs after horizontal; a snap to top or bottom returns early,
-            // leaving the area's Left as set above.
+            // Vertical snapping runs after horizontal; the area's Left is worked out below in
+            // every case.
             if (Math.Abs(MainWindow.Top - bounds0.Top) < 25) {
                 MainWindow.Top =  bounds0.Top;
                 MainWindow.mainAreaBounds.Top = MainWindow.Top;
-                return;
-            }
-            if (Math.Abs(MainWindow.Top + MainWindow.Height - bounds0.Bottom) < 25) {
+            } else if (Math.Abs(MainWindow.Top + MainWindow.Height - bounds0.Bottom) < 25) {
                 MainWindow.Top = bounds0.Bottom - MainWindow.Height;
                 MainWindow.mainAreaBounds.Top = MainWindow.Top;
-                return;
             }
 
             double z = 0;
@@ -111,9 +108,9 @@ namespace AccountingCalendar {
                 }
             }
 
-            // With no edge snapped horizontally, the covered area starts left of the main window
-            // by the summed width of the visible side windows other than the main window, e.g.
-            // Left 800 with visible widths 200 and 150 gives 450.
+            // The covered area starts left of the main window by the summed width of the visible
+            // side windows other than the main window, e.g. Left 800 with visible widths 200 and
+            // 150 gives 450; after a side-edge snap this is the Left set above.
             MainWindow.mainAreaBounds.Left = MainWindow.Left - z;
         }
     }

@@ -210,9 +210,22 @@ namespace AccountingCalendar.UserControls
         {
             // Requires a chosen colour: casting a null Color? throws InvalidOperationException.
             Color newColor = (Color)e.NewValue;
-            // The background colour is only saved here; no window is repainted from this handler.
             Settings.Default.BackgroundColor = newColor;
             Settings.Default.Save();
+            // Every window takes the new colour at once. The pickers are set while the main
+            // window is still being built, before Instance exists.
+            if (MainWindow.Instance != null)
+            {
+                Functions.ApplySavedBackground(MainWindow.Instance);
+                foreach (Window window in MainWindow.Instance.windowConnector.Windows)
+                {
+                    Functions.ApplySavedBackground(window);
+                }
+                foreach (NotifyWindow notifyWindow in WindowConnector.WindowsNotify)
+                {
+                    Functions.ApplySavedBackground(notifyWindow);
+                }
+            }
         }
 
         private void colorPickerMainElementsColor_SelectedColorChanged(object sender, RoutedPropertyChangedEventArgs<Color?> e)
