@@ -1,9 +1,12 @@
-// Stand-in for the calendar server that RemoteServerConnector talks to, which can't be had here.
-// It serves one folder over HTTP: any path ending in index.php lists the folder's file names
-// separated by "<br />", and any other path returns the file of that name (so a doubled slash
-// before it does no harm). Everything it answers is read from the folder at the time of the
-// request. It accepts requests sent to it as a proxy, so a client keeps the server address it
-// names and only WebRequest.DefaultWebProxy points it here.
+// Stand-in for the calendar server that RemoteServerConnector talks to, and for the informer's
+// web services (exchange rates, external IP address, city, weather), none of which can be had
+// here. It serves one folder over HTTP: any path ending in index.php lists the folder's file names
+// separated by "<br />", a path ending in a slash (the root path among them) returns index.html,
+// and any other path returns the file named by its last part (so a doubled slash before it does
+// no harm, and the query is left out).
+// Everything it answers is read from the folder at the time of the request. It accepts requests
+// sent to it as a proxy, so a client keeps the server address it names and only
+// WebRequest.DefaultWebProxy points it here.
 //
 // Start: CalendarServer.exe FOLDER PORT   (under Mono: mono CalendarServer.exe FOLDER PORT)
 using System;
@@ -62,6 +65,8 @@ namespace CalendarServer
                 using (HttpListenerResponse response = context.Response)
                 {
                     string name = context.Request.Url.AbsolutePath.Split('/').Last();
+                    if (name.Length == 0)
+                        name = "index.html";
                     string path = Path.Combine(folder, name);
                     byte[] body;
                     if (name == "index.php")
@@ -69,7 +74,7 @@ namespace CalendarServer
                         body = Encoding.UTF8.GetBytes(string.Join("<br />", Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f)));
                         response.ContentType = "text/html; charset=utf-8";
                     }
-                    else if (name.Length > 0 && File.Exists(path))
+                    else if (File.Exists(path))
                     {
                         body = File.ReadAllBytes(path);
                         response.ContentType = name.EndsWith(".xml") ? "text/xml; charset=utf-8" : "text/html; charset=utf-8";

@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using AccountingCalendar.Models;
 using AccountingCalendar.Server;
 using Xunit;
@@ -11,55 +9,22 @@ namespace AccountingCalendar.Tests
 {
     /// <summary>
     /// The holiday download through RemoteServerConnector, against the calendar-server stand-in
-    /// serving files these tests write. The client keeps the server address it names; the default
-    /// proxy sends its requests to the stand-in on this machine.
+    /// serving files these tests write.
     /// </summary>
-    public class RemoteServerConnectorTests : IDisposable
+    [Collection(ProxyCollection)]
+    public class RemoteServerConnectorTests : StandInServerTest
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        private readonly IWebProxy previousProxy = WebRequest.DefaultWebProxy;
-        private HttpListener server;
-
-        public RemoteServerConnectorTests()
-        {
-            Directory.CreateDirectory(folder);
-        }
-
-        public void Dispose()
-        {
-            WebRequest.DefaultWebProxy = previousProxy;
-            if (server != null)
-                server.Close();
-            Directory.Delete(folder, true);
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        private void UseProxyOnPort(int port)
-        {
-            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", port);
-        }
-
         [Fact]
         public void GetHolidaysFromServer_ReadsTheListedHolidaysFiles()
         {
-            File.WriteAllText(Path.Combine(folder, "holidays_2025.xml"),
+            WriteFile("holidays_2025.xml",
                 "<holidays>" +
                 "<holiday date=\"2025-01-01\"><ua>Новий рік</ua><ru>Новый год</ru></holiday>" +
                 "<holiday date=\"2025-08-24\"><ua>День Незалежності</ua><ru>День Независимости</ru></holiday>" +
                 "</holidays>");
             // Listed beside it, but not a holidays file: it must not be read as one.
-            File.WriteAllText(Path.Combine(folder, "2025-01-15.html"), "<html><body><div id=\"ua\"></div></body></html>");
-            int port = FreePort();
-            server = CalendarServer.Server.Start(folder, port);
-            UseProxyOnPort(port);
+            WriteFile("2025-01-15.html", "<html><body><div id=\"ua\"></div></body></html>");
+            StartServer();
 
             var holidays = new RemoteServerConnector().GetHolidaysFromServer();
 
