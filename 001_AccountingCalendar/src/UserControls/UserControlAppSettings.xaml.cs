@@ -216,15 +216,7 @@ namespace AccountingCalendar.UserControls
             // window is still being built, before Instance exists.
             if (MainWindow.Instance != null)
             {
-                Functions.ApplySavedBackground(MainWindow.Instance);
-                foreach (Window window in MainWindow.Instance.windowConnector.Windows)
-                {
-                    Functions.ApplySavedBackground(window);
-                }
-                foreach (NotifyWindow notifyWindow in WindowConnector.WindowsNotify)
-                {
-                    Functions.ApplySavedBackground(notifyWindow);
-                }
+                MainWindow.Instance.ApplySavedBackground();
             }
         }
 
