@@ -134,7 +134,9 @@ namespace AccountingCalendar
 
                 foreach (var p in ps)
                 {
-                    p.Kill();
+                    // This process ends by itself once the handler has unhooked the mouse.
+                    if (p.Id != Process.GetCurrentProcess().Id)
+                        p.Kill();
                 }
             }
             catch (Exception ex)

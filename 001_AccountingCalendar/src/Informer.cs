@@ -26,14 +26,22 @@ namespace AccountingCalendar
 
         /// <summary>
         /// Runs once, on first use of Informer, and blocks on a network call; a download or parse
-        /// failure here makes the type unusable.
+        /// failure is logged and leaves the rates at 0, while the weather and IP lookups still work.
         /// </summary>
         static Informer()
         {
             string strURI = "https://bank.gov.ua/NBUStatService/v1/statdirectory/exchange";
             using(WebClient client = new WebClient())
             {
-                xDocCurrency = XDocument.Parse(client.DownloadString(strURI));
+                try
+                {
+                    xDocCurrency = XDocument.Parse(client.DownloadString(strURI));
+                }
+                catch (Exception ex)
+                {
+                    NLog.LogManager.GetCurrentClassLogger().Log(NLog.LogLevel.Error, ex.Message + '\n' + ex.StackTrace);
+                    return;
+                }
                 
                 // Currencies are matched by ISO 4217 numeric code in r030, and the rate is read
                 // from the same record.
@@ -82,8 +90,9 @@ namespace AccountingCalendar
                 }
                 catch (Exception)
                 {
-                    // If both services fail, the second exception propagates and the WebClient is
-                    // not disposed.
+                    // If both services fail, the WebClient is disposed and the second exception
+                    // propagates.
+                    wc.Dispose();
                     throw;
                 }
 

@@ -70,7 +70,7 @@ namespace AccountingCalendar {
                 // e.g. edge 0, visible widths 300 and 200 (main 200) gives Left 300. Hidden
                 // windows take no space.
                 MainWindow.Left = x - MainWindow.Width;
-                MainWindow.mainAreaBounds.Left = 0;
+                MainWindow.mainAreaBounds.Left = bounds0.Left;
             } else if (
                   Math.Abs((MainWindow.Left + MainWindow.Width) - bounds0.Right) < 25
                 ) {

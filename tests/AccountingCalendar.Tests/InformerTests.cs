@@ -24,6 +24,21 @@ namespace AccountingCalendar.Tests
             }
         }
 
+        /// <summary>
+        /// The informer's chain in an application domain of its own, where Informer has not been
+        /// used yet, through the stand-in on the given port.
+        /// </summary>
+        public class FreshInformer : MarshalByRefObject
+        {
+            public string[] CityAndWeatherDays(int port)
+            {
+                WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", port);
+                WebRequest.RegisterPrefix("https:", new HttpsAsHttp());
+                string city = Informer.GetGeoLocation(Informer.GetExternalIp());
+                return new[] { city }.Concat(Informer.GetWeather(city).Select(w => w.time.ToString("yyyy-MM-dd"))).ToArray();
+            }
+        }
+
         private static string Rate(string code, string rate)
         {
             return "<currency><r030>" + code + "</r030><rate>" + rate + "</rate></currency>";
@@ -63,6 +78,27 @@ namespace AccountingCalendar.Tests
             Assert.Equal(41.23, Informer.Dollar);
             Assert.Equal(48.88, Informer.Euro);
             Assert.Equal(0.46, Informer.Ruble);
+        }
+
+        [Fact]
+        public void TheInformerStillReadsTheCityAndTheWeatherWhenTheRatesCannotBeRead()
+        {
+            // No exchange file: the stand-in answers the rates with 404.
+            WriteFile("index.html", "203.0.113.7");
+            WriteFile("203.0.113.7", "<Response><City>Kyiv</City></Response>");
+            WriteFile("daily", "<weatherdata><forecast>" + Day("2025-01-15", "-1.5", "-6.25", "10d", "3.5", "81") + "</forecast></weatherdata>");
+            StartServer();
+            AppDomain domain = AppDomain.CreateDomain("informer", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                var informer = (FreshInformer)domain.CreateInstanceAndUnwrap(typeof(FreshInformer).Assembly.FullName, typeof(FreshInformer).FullName);
+
+                Assert.Equal(new[] { "Kyiv", "2025-01-15" }, informer.CityAndWeatherDays(((WebProxy)WebRequest.DefaultWebProxy).Address.Port));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
         }
     }
 }

@@ -7,8 +7,8 @@ using System.Windows.Controls.Primitives;
 namespace AccountingCalendar.Converters
 {
     /// <summary>
-    /// Takes three bound values: index 1 is the day number as text and index 2 the popup hosting
-    /// the calendar; index 0 is not read.
+    /// Takes three bound values: index 0 is the day button's date, index 1 the day number as text
+    /// and index 2 the popup hosting the calendar.
     /// </summary>
     [ValueConversion(typeof(String), typeof(Color))]
     public class ConverterColorNormalTextDatePicker : IMultiValueConverter
@@ -21,8 +21,8 @@ namespace AccountingCalendar.Converters
                 Popup viw = values[2] as Popup;
                 if (viw != null)
                 {
-                    // Month and year come from the calendar's displayed month, since the day cell
-                    // only supplies its day number.
+                    // The day button's date also covers the days of the months before and after;
+                    // without one, month and year come from the calendar's displayed month.
                     Calendar clndr = (Calendar)viw.Child;
 
                     int mnth = clndr.DisplayDate.Month;
@@ -32,7 +32,7 @@ namespace AccountingCalendar.Converters
                     // constructor throw, which falls through to white.
                     int day = Int32.Parse(values[1].ToString());
 
-                    DateTime dt = new DateTime(year, mnth, day);
+                    DateTime dt = values[0] is DateTime ? (DateTime)values[0] : new DateTime(year, mnth, day);
 
                     if (dt.DayOfWeek == DayOfWeek.Saturday || dt.DayOfWeek == DayOfWeek.Sunday)
                     {

@@ -28,13 +28,18 @@ namespace AccountingCalendar.UserControls
         {
             this.InitializeComponent();
 
-            // Subscribing to a static event keeps this item reachable for as long as the handler
-            // stays attached, since nothing here unsubscribes.
+            // The static event holds the item only while it is in a window, so a discarded item is
+            // let go.
             AccountingCalendar.Triggers.ColorHighlightChanged += Triggers_ColorHighlightChanged;
+            Unloaded += (s, e) => AccountingCalendar.Triggers.ColorHighlightChanged -= Triggers_ColorHighlightChanged;
+            Loaded += (s, e) => { AccountingCalendar.Triggers.ColorHighlightChanged -= Triggers_ColorHighlightChanged; AccountingCalendar.Triggers.ColorHighlightChanged += Triggers_ColorHighlightChanged; };
         }
 
         private void Triggers_ColorHighlightChanged(Color color)
         {
+            // Only an expanded item is highlighted; a collapsed one keeps its clear background.
+            if (grdView.Height == 0)
+                return;
             // The passed color is ignored and the setting is read again, with alpha forced to 128
             // so the highlight matches HighlightItem.
             Color brushColor = Settings.Default.ColorHighlight;

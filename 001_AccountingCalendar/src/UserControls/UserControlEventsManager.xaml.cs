@@ -207,11 +207,23 @@ namespace AccountingCalendar.UserControls
                 BinaryFormatter bf = new BinaryFormatter();
                 // The binder limits which types the file can create while it is deserialized.
                 bf.Binder = new EventsSerializationBinder();
-                List<ModelEvent> lstModelEvents = bf.Deserialize(stream) as List<ModelEvent>;
-                stream.Close();
+                List<ModelEvent> lstModelEvents;
+                // A corrupt file, a type the binder refuses or anything other than a
+                // List<ModelEvent> is reported and nothing is imported.
+                try
+                {
+                    lstModelEvents = (List<ModelEvent>)bf.Deserialize(stream);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                    return;
+                }
+                finally
+                {
+                    stream.Close();
+                }
 
-                // If the stream holds anything other than a List<ModelEvent>, the as cast yields
-                // null and this loop throws.
                 foreach (var modelEvent in lstModelEvents)
                 {
                     //write in database file 

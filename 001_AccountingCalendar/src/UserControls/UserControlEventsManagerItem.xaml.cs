@@ -112,9 +112,9 @@ namespace AccountingCalendar.UserControls
 				}
 				else
 				{
-					// A root node without children, such as bare text, adds the whole stripped
-					// source text as one unparsed paragraph.
-					Paragraph paragraph = new Paragraph(new Run(text));
+					// A root node without children, such as bare text, adds its own text as one
+					// paragraph.
+					Paragraph paragraph = new Paragraph(new Run(rootNodes.InnerText));
 					txtContent.Document.Blocks.Add(paragraph);
 				}
 			}

@@ -81,8 +81,9 @@ namespace AccountingCalendar.UserControls
                 control.animationMove.Duration = new Duration(TimeSpan.FromMilliseconds(100));
                 control.animationMove.AutoReverse = false;
                 control.animationMove.FillBehavior = FillBehavior.HoldEnd;
-                // Adds a handler on every change to the shared animation, so later slides raise
-                // Completed more than once and the text is rewritten again.
+                // The animation is shared, so the handler is taken off before it is added again and
+                // each slide rewrites the text once.
+                control.animationMove.Completed -= control.AnimationMove_Completed;
                 control.animationMove.Completed += control.AnimationMove_Completed;
                 control.gridNumbersContainer.BeginAnimation(MarginProperty, control.animationMove);
             }

@@ -19,7 +19,7 @@ namespace AccountingCalendar.UserControls
 
         /// <summary>
         /// Volume to restore on unmute; the slider handler also overwrites it, so unmute returns
-        /// the last slider position.
+        /// the last slider position above zero.
         /// </summary>
         private int prevVolume;
         private string m3u;
@@ -135,8 +135,10 @@ namespace AccountingCalendar.UserControls
 
         private void sldVolume_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            // Any slider move, including dragging to 0, becomes the level to restore on unmute.
-            prevVolume = (int)sldVolume.Value;
+            // Any slider move above 0 becomes the level to restore on unmute; dragging to 0 keeps
+            // the last one.
+            if ((int)sldVolume.Value > 0)
+                prevVolume = (int)sldVolume.Value;
             WMP.settings.volume = (int)sldVolume.Value;
 
             // The icon follows the volume, so dragging to 0 shows mute just as the mute button

@@ -558,7 +558,7 @@ namespace AccountingCalendar.UserControls
             }
             else
             {
-                chkDateComplete.IsChecked = false;
+                chkDateComplete.IsChecked = true;
             }
         }
         #endregion
@@ -575,7 +575,7 @@ namespace AccountingCalendar.UserControls
             }
             else
             {
-                chkIsCompleted.IsChecked = false;
+                chkIsCompleted.IsChecked = true;
             }
         }
         #endregion

@@ -31,8 +31,11 @@ namespace AccountingCalendar.UserControls
             btnEdit.Visibility = Visibility.Collapsed;
 
             // ModelTask must be set before this event fires, because the handler reads
-            // ModelTask.Type without a null check.
+            // ModelTask.Type without a null check. The event holds the row only while it is in a
+            // window, so a deleted row is let go.
             AccountingCalendar.Triggers.AppLanguageChanged += Triggers_AppLanguageChanged;
+            Unloaded += (s, e) => AccountingCalendar.Triggers.AppLanguageChanged -= Triggers_AppLanguageChanged;
+            Loaded += (s, e) => { AccountingCalendar.Triggers.AppLanguageChanged -= Triggers_AppLanguageChanged; AccountingCalendar.Triggers.AppLanguageChanged += Triggers_AppLanguageChanged; };
         }
 
         /// <summary>

@@ -35,6 +35,8 @@ namespace AccountingCalendar.UserControls
             InitializeComponent();
 
             hours.UserControlTimePicker = minutes.UserControlTimePicker = this;
+            // The default Value raises no change, so the sliders and the text are set from it here.
+            OnValueChanged(this, new DependencyPropertyChangedEventArgs(ValueProperty, Value, Value));
 
             DispatcherTimer dispatcherTimer = new DispatcherTimer();
             dispatcherTimer.Tick += new EventHandler(timer_Tick);
@@ -189,8 +191,8 @@ namespace AccountingCalendar.UserControls
         }
 
         /// <summary>
-        /// Same as the hours down button. A typed 0 gives a minute value of -1, with no check
-        /// against MinValue.
+        /// Same as the hours down button. A typed 0 gives a minute value of -1, which the minutes
+        /// slider refuses and puts back to 0 before Value is built from it.
         /// </summary>
         private void btnMinutesDown_Click(object sender, RoutedEventArgs e)
         {

@@ -25,8 +25,8 @@ namespace AccountingCalendar.UserControls
         }
 
         /// <summary>
-        /// Subscribes to the static language event and never unsubscribes, so the trigger keeps
-        /// every item created this way alive.
+        /// Subscribes to the static language event while the item is in a window, so an item taken
+        /// off the list is let go.
         /// </summary>
         public UserControlWeatherItem(ModelWeather modelWeather)
             : this()
@@ -35,6 +35,8 @@ namespace AccountingCalendar.UserControls
             UpdateContent(modelWeather);
 
             AccountingCalendar.Triggers.AppLanguageChanged += Triggers_AppLanguageChanged;
+            Unloaded += (s, e) => AccountingCalendar.Triggers.AppLanguageChanged -= Triggers_AppLanguageChanged;
+            Loaded += (s, e) => { AccountingCalendar.Triggers.AppLanguageChanged -= Triggers_AppLanguageChanged; AccountingCalendar.Triggers.AppLanguageChanged += Triggers_AppLanguageChanged; };
         }
 
         /// <summary>
