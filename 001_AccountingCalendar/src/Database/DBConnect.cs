@@ -149,8 +149,10 @@ namespace AccountingCalendar.Database
                      FROM events;";
 
                 command.CommandText = sqlSelect;
-                var reader = command.ExecuteReader();
-
+                // Disposing the command and its reader finalizes their statements before the
+                // connection closes.
+                using (command)
+                using (var reader = command.ExecuteReader())
                 while (reader.Read())
                 {
                     // Only the value 1 counts as manually added. Any other stored value reads as
@@ -212,8 +214,8 @@ namespace AccountingCalendar.Database
                      FROM events WHERE events.event_date BETWEEN '" + dateStart.ToString("yyyy-MM-dd") + "' AND '" + dateEnd.ToString("yyyy-MM-dd") + "';";
 
                 command.CommandText = sqlSelect;
-                var reader = command.ExecuteReader();
-
+                using (command)
+                using (var reader = command.ExecuteReader())
                 while (reader.Read())
                 {
                     bool isManuallyAdded = Convert.ToInt32(reader["IS_MANUALLY_ADDED"]) == 1 ? true : false;
@@ -269,8 +271,8 @@ namespace AccountingCalendar.Database
                      FROM events WHERE events.is_manually_added = 1";
 
                 command.CommandText = sqlSelect;
-                var reader = command.ExecuteReader();
-
+                using (command)
+                using (var reader = command.ExecuteReader())
                 while (reader.Read())
                 {
                     bool isManuallyAdded = Convert.ToInt32(reader["IS_MANUALLY_ADDED"]) == 1 ? true : false;
@@ -551,8 +553,8 @@ namespace AccountingCalendar.Database
                 string sqlSelect = $"SELECT * FROM tasks";
 
                 command.CommandText = sqlSelect;
-                var reader = command.ExecuteReader();
-
+                using (command)
+                using (var reader = command.ExecuteReader())
                 while (reader.Read())
                 {
                     if (reader.HasRows)
@@ -607,8 +609,8 @@ namespace AccountingCalendar.Database
                 string sqlSelect = $"SELECT * FROM tasks";
 
                 command.CommandText = sqlSelect;
-                var reader = command.ExecuteReader();
-
+                using (command)
+                using (var reader = command.ExecuteReader())
                 while (reader.Read())
                 {
                     if (reader.HasRows)
@@ -802,8 +804,8 @@ namespace AccountingCalendar.Database
                     @"SELECT *FROM holidays;";
 
                 command.CommandText = sqlSelect;
-                var reader = command.ExecuteReader();
-
+                using (command)
+                using (var reader = command.ExecuteReader())
                 while (reader.Read())
                 {
                     var holiday = new ModelHoliday(Convert.ToDateTime(reader["date"]),

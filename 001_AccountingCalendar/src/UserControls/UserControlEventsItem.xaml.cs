@@ -171,13 +171,13 @@ namespace AccountingCalendar.UserControls
                 }
                 else
                 {
-                    // A childless top-level node is shown as raw text only when the whole string
-                    // has no tag. This covers plain, unformatted event text.
+                    // A childless top-level node is shown as its own text when it is plain text, as
+                    // the whole string is when it has no tag at all.
                     Regex contains = new Regex("<(\\s*[(\\/?)\\w+]*)");
 
-                    if (!contains.IsMatch(strHTML))
+                    if (!contains.IsMatch(strHTML) || item.NodeType == HtmlNodeType.Text)
                     {
-                        Paragraph paragraph = new Paragraph(new Run(strHTML));
+                        Paragraph paragraph = new Paragraph(new Run(item.InnerText));
                         txtContent.Document.Blocks.Add(paragraph);
                     }
                 }

@@ -44,6 +44,9 @@ namespace AccountingCalendar.UserControls
             // second.
             dispatcherTimer.Interval = new TimeSpan(0, 0, 0,0,500);
             dispatcherTimer.Start();
+            // The blinking stops while the picker is out of a window, so the timer doesn't hold it.
+            Unloaded += (s, e) => dispatcherTimer.Stop();
+            Loaded += (s, e) => dispatcherTimer.Start();
 
         }
 
