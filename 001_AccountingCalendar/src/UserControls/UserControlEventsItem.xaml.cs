@@ -5,7 +5,6 @@ using AccountingCalendar.Windows;
 using HtmlAgilityPack;
 using System;
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -171,11 +170,9 @@ namespace AccountingCalendar.UserControls
                 }
                 else
                 {
-                    // A childless top-level node is shown as its own text when it is plain text, as
-                    // the whole string is when it has no tag at all.
-                    Regex contains = new Regex("<(\\s*[(\\/?)\\w+]*)");
-
-                    if (!contains.IsMatch(strHTML) || item.NodeType == HtmlNodeType.Text)
+                    // A childless top-level node is shown when it is plain text, which is also the
+                    // whole string when it has no tag; an empty tag such as <br /> adds nothing.
+                    if (item.NodeType == HtmlNodeType.Text)
                     {
                         Paragraph paragraph = new Paragraph(new Run(item.InnerText));
                         txtContent.Document.Blocks.Add(paragraph);
