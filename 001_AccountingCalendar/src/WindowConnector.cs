@@ -47,21 +47,21 @@ namespace AccountingCalendar {
         }
         private void MainWindow_MouseLeftButtonUp(object sender, MouseButtonEventArgs e) {
             
-            System.Drawing.Rectangle bounds0 = System.Windows.Forms.Screen.FromHandle(
+            System.Drawing.Rectangle workingArea = System.Windows.Forms.Screen.FromHandle(
                    new System.Windows.Interop.WindowInteropHelper(MainWindow).Handle).WorkingArea;
 
 
             // Snapping uses a 25-pixel threshold against the working area of the screen holding
             // the main window, so taskbars are excluded. Last() throws when WindowsOrder is empty.
             if (  
-                    (Math.Abs( MainWindow.mainAreaBounds.WindowsOrder.Last().Left - bounds0.Left) < 25)
+                    (Math.Abs( MainWindow.mainAreaBounds.WindowsOrder.Last().Left - workingArea.Left) < 25)
                 ) {
 
-                double x = bounds0.Left;
-                var y = MainWindow.mainAreaBounds.WindowsOrder.ToList();
-                for (int i = 0; i < y.Count; i++) {
-                    if (y[i].IsVisible) {
-                        x += y[i].Width;
+                double right = workingArea.Left;
+                var windows = MainWindow.mainAreaBounds.WindowsOrder.ToList();
+                for (int i = 0; i < windows.Count; i++) {
+                    if (windows[i].IsVisible) {
+                        right += windows[i].Width;
                     }
                 }
 
@@ -69,16 +69,16 @@ namespace AccountingCalendar {
                 // Places the main window so visible windows fill rightward from the left edge;
                 // e.g. edge 0, visible widths 300 and 200 (main 200) gives Left 300. Hidden
                 // windows take no space.
-                MainWindow.Left = x - MainWindow.Width;
-                MainWindow.mainAreaBounds.Left = bounds0.Left;
+                MainWindow.Left = right - MainWindow.Width;
+                MainWindow.mainAreaBounds.Left = workingArea.Left;
             } else if (
-                  Math.Abs((MainWindow.Left + MainWindow.Width) - bounds0.Right) < 25
+                  Math.Abs((MainWindow.Left + MainWindow.Width) - workingArea.Right) < 25
                 ) {
-                double x = bounds0.Right;
-                var y = MainWindow.mainAreaBounds.WindowsOrder.ToList();
-                for (int i = 0; i < y.Count; i++) {
-                    if (y[i].IsVisible) {
-                        x -= y[i].Width;
+                double left = workingArea.Right;
+                var windows = MainWindow.mainAreaBounds.WindowsOrder.ToList();
+                for (int i = 0; i < windows.Count; i++) {
+                    if (windows[i].IsVisible) {
+                        left -= windows[i].Width;
                     }
                 }
 
@@ -86,32 +86,32 @@ namespace AccountingCalendar {
 
                 // The main window sits flush with the right edge, and the area starts at the edge
                 // minus all visible widths, including the main window when it is in the order.
-                MainWindow.Left = bounds0.Right - MainWindow.Width;
-                MainWindow.mainAreaBounds.Left = x;
+                MainWindow.Left = workingArea.Right - MainWindow.Width;
+                MainWindow.mainAreaBounds.Left = left;
             }
             // Vertical snapping runs after horizontal; the area's Left is worked out below in
             // every case.
-            if (Math.Abs(MainWindow.Top - bounds0.Top) < 25) {
-                MainWindow.Top =  bounds0.Top;
+            if (Math.Abs(MainWindow.Top - workingArea.Top) < 25) {
+                MainWindow.Top =  workingArea.Top;
                 MainWindow.mainAreaBounds.Top = MainWindow.Top;
-            } else if (Math.Abs(MainWindow.Top + MainWindow.Height - bounds0.Bottom) < 25) {
-                MainWindow.Top = bounds0.Bottom - MainWindow.Height;
+            } else if (Math.Abs(MainWindow.Top + MainWindow.Height - workingArea.Bottom) < 25) {
+                MainWindow.Top = workingArea.Bottom - MainWindow.Height;
                 MainWindow.mainAreaBounds.Top = MainWindow.Top;
             }
 
-            double z = 0;
+            double sideWidth = 0;
 
-            var t = MainWindow.mainAreaBounds.WindowsOrder.ToList();
-            for (int i = 0; i < t.Count; i++) {
-                if (t[i].IsVisible && !t[i].Equals(MainWindow)) {
-                    z += t[i].Width;
+            var windowsOrder = MainWindow.mainAreaBounds.WindowsOrder.ToList();
+            for (int i = 0; i < windowsOrder.Count; i++) {
+                if (windowsOrder[i].IsVisible && !windowsOrder[i].Equals(MainWindow)) {
+                    sideWidth += windowsOrder[i].Width;
                 }
             }
 
             // The covered area starts left of the main window by the summed width of the visible
             // side windows other than the main window, e.g. Left 800 with visible widths 200 and
             // 150 gives 450; after a side-edge snap this is the Left set above.
-            MainWindow.mainAreaBounds.Left = MainWindow.Left - z;
+            MainWindow.mainAreaBounds.Left = MainWindow.Left - sideWidth;
         }
     }
 }

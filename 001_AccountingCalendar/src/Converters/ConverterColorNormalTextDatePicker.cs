@@ -18,23 +18,23 @@ namespace AccountingCalendar.Converters
         {
             try
             {
-                Popup viw = values[2] as Popup;
-                if (viw != null)
+                Popup popup = values[2] as Popup;
+                if (popup != null)
                 {
                     // The day button's date also covers the days of the months before and after;
                     // without one, month and year come from the calendar's displayed month.
-                    Calendar clndr = (Calendar)viw.Child;
+                    Calendar calendar = (Calendar)popup.Child;
 
-                    int mnth = clndr.DisplayDate.Month;
-                    int year = clndr.DisplayDate.Year;
+                    int month = calendar.DisplayDate.Month;
+                    int year = calendar.DisplayDate.Year;
 
                     // A day that does not exist in the displayed month makes the DateTime
                     // constructor throw, which falls through to white.
                     int day = Int32.Parse(values[1].ToString());
 
-                    DateTime dt = values[0] is DateTime ? (DateTime)values[0] : new DateTime(year, mnth, day);
+                    DateTime date = values[0] is DateTime ? (DateTime)values[0] : new DateTime(year, month, day);
 
-                    if (dt.DayOfWeek == DayOfWeek.Saturday || dt.DayOfWeek == DayOfWeek.Sunday)
+                    if (date.DayOfWeek == DayOfWeek.Saturday || date.DayOfWeek == DayOfWeek.Sunday)
                     {
                         return Colors.Red;
                     }

@@ -372,7 +372,7 @@ namespace AccountingCalendar.Database
                     connection.Open();
 
                 SQLiteCommand command = connection.CreateCommand();
-                var manualy = (modelEvent.is_manually_added ? 1 : 0);
+                var manuallyAdded = (modelEvent.is_manually_added ? 1 : 0);
 
                 // DBNull.Value.ToString() yields an empty string, and that string is what gets
                 // stored when no reminder date is used.
@@ -398,7 +398,7 @@ namespace AccountingCalendar.Database
                 command.Parameters.AddWithValue("@header_ru", modelEvent.header_ru);
                 command.Parameters.AddWithValue("@text_ua", modelEvent.text_ua);
                 command.Parameters.AddWithValue("@text_ru", modelEvent.text_ru);
-                command.Parameters.AddWithValue("@is_manually_added", manualy);
+                command.Parameters.AddWithValue("@is_manually_added", manuallyAdded);
                 command.Parameters.AddWithValue("@event_type", (int)modelEvent.event_type);
                 command.Parameters.AddWithValue("@event_repeat", (int)modelEvent.event_repeat);
                 command.Parameters.AddWithValue("@remind_date", reminder);
@@ -457,7 +457,7 @@ namespace AccountingCalendar.Database
                     connection.Open();
 
                 SQLiteCommand command = connection.CreateCommand();
-                var manualy = (modelEvent.is_manually_added ? 1 : 0);
+                var manuallyAdded = (modelEvent.is_manually_added ? 1 : 0);
                 var reminder = DBNull.Value.ToString();
                 if (modelEvent.remind_date != null)
                     reminder = modelEvent.remind_date.ToString("yyyy-MM-dd");
@@ -470,7 +470,7 @@ namespace AccountingCalendar.Database
                 command.Parameters.AddWithValue("@header_ru", modelEvent.header_ru);
                 command.Parameters.AddWithValue("@text_ua", modelEvent.text_ua);
                 command.Parameters.AddWithValue("@text_ru", modelEvent.text_ru);
-                command.Parameters.AddWithValue("@is_manually_added", manualy);
+                command.Parameters.AddWithValue("@is_manually_added", manuallyAdded);
                 command.Parameters.AddWithValue("@event_type", (int)modelEvent.event_type);
                 command.Parameters.AddWithValue("@event_repeat", (int)modelEvent.event_repeat);
                 command.Parameters.AddWithValue("@remind_date", reminder);
@@ -511,9 +511,9 @@ namespace AccountingCalendar.Database
 
                 SQLiteCommand command = connection.CreateCommand();
 
-                string sqlUpdatet = "DELETE FROM events WHERE events.id = " + modelEvent.Id + ";";
+                string sqlDelete = "DELETE FROM events WHERE events.id = " + modelEvent.Id + ";";
 
-                command.CommandText = sqlUpdatet;
+                command.CommandText = sqlDelete;
                 if (connection.State == ConnectionState.Open) command.ExecuteNonQuery();
             }
             catch (SQLiteException ex)

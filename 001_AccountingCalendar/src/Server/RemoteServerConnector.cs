@@ -23,22 +23,22 @@ namespace AccountingCalendar.Server
             foreach(DateTime date in dates)
             {
                 List<ModelEvent> events = new List<ModelEvent>();
-                string json = null;
+                string html = null;
                 using (WebClient WC = new WebClient())
                 {
                     WC.Encoding = Encoding.UTF8;
-                    json = WC.DownloadString(server + @"/" + date.ToString("yyyy-MM-dd") + ".html");
+                    html = WC.DownloadString(server + @"/" + date.ToString("yyyy-MM-dd") + ".html");
                     HtmlDocument doc = new HtmlDocument();
-                    doc.LoadHtml(json);
+                    doc.LoadHtml(html);
                     foreach (HtmlNode node in doc.GetElementbyId(id_ua).ChildNodes.Where(n => n.Name == @"div").ToList())
                     {
                         int i = 0;
-                        foreach (HtmlNode node1 in node.ChildNodes.Where(n => n.Name == @"div").ToList())
+                        foreach (HtmlNode eventNode in node.ChildNodes.Where(n => n.Name == @"div").ToList())
                         {
                             i++;
-                            EnumModelEventName instance = (EnumModelEventName)Enum.Parse(typeof(EnumModelEventName), node1.Attributes["class"].Value);
+                            EnumModelEventName eventName = (EnumModelEventName)Enum.Parse(typeof(EnumModelEventName), eventNode.Attributes["class"].Value);
                             string header = string.Empty;
-                            switch (instance)
+                            switch (eventName)
                             {
                                 case EnumModelEventName.tax:
                                     header = Properties.Resources.header_tax_ua;
@@ -53,7 +53,7 @@ namespace AccountingCalendar.Server
                                     break;
                             }
 
-                            ModelEvent item = new ModelEvent(Convert.ToDateTime(node.Id), header, string.Empty, node1.InnerHtml, string.Empty, false, list_event_type.accounting, list_event_repeat.once, Convert.ToDateTime(node.Id), i);
+                            ModelEvent item = new ModelEvent(Convert.ToDateTime(node.Id), header, string.Empty, eventNode.InnerHtml, string.Empty, false, list_event_type.accounting, list_event_repeat.once, Convert.ToDateTime(node.Id), i);
 
                             events.Add(item);
                         }
@@ -64,15 +64,15 @@ namespace AccountingCalendar.Server
                     {
                         DateTime nodeDate = Convert.ToDateTime(node.Id);
                         int id = 0;
-                        foreach (HtmlNode node1 in node.ChildNodes.Where(n => n.Name == @"div").ToList())
+                        foreach (HtmlNode eventNode in node.ChildNodes.Where(n => n.Name == @"div").ToList())
                         {
                             id++;
                             ModelEvent mEvent = events.Where(e => e.event_date.Equals(nodeDate) && e.Id == id).FirstOrDefault();
                             if (mEvent != null)
                             {
-                                EnumModelEventName instance = (EnumModelEventName)Enum.Parse(typeof(EnumModelEventName), node1.Attributes["class"].Value);
+                                EnumModelEventName eventName = (EnumModelEventName)Enum.Parse(typeof(EnumModelEventName), eventNode.Attributes["class"].Value);
                                 string header = string.Empty;
-                                switch (instance)
+                                switch (eventName)
                                 {
                                     case EnumModelEventName.tax:
                                         header = Properties.Resources.header_tax_ru;
@@ -88,7 +88,7 @@ namespace AccountingCalendar.Server
                                 }
 
                                 mEvent.header_ru = header;
-                                mEvent.text_ru = node1.InnerHtml;
+                                mEvent.text_ru = eventNode.InnerHtml;
                             }
                         }
                     }

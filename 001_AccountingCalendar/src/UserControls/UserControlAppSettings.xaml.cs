@@ -151,11 +151,11 @@ namespace AccountingCalendar.UserControls
             Color startColor = (ellipse.Fill as SolidColorBrush).Color;
             // FindResource throws if ColorWhiteSemiTransparent cannot be found from the ellipse up
             // through the application resources.
-            Color EndColor = (Color)ellipse.FindResource("ColorWhiteSemiTransparent");
+            Color endColor = (Color)ellipse.FindResource("ColorWhiteSemiTransparent");
 
             // This is a 100 ms fade. Beginning a new storyboard replaces any animation already
             // running on Fill.Color.
-            var animationMouseOver = new ColorAnimation(startColor, EndColor, TimeSpan.FromMilliseconds(100));
+            var animationMouseOver = new ColorAnimation(startColor, endColor, TimeSpan.FromMilliseconds(100));
 
             var storyboard = new Storyboard();
             Storyboard.SetTarget(animationMouseOver, ellipse);

@@ -122,12 +122,12 @@ namespace AccountingCalendar.UserControls
             
             txtHeader.Text = strHeader;
 
-            HtmlDocument GetHTML = new HtmlDocument();
-            GetHTML.LoadHtml(strHTML);
+            HtmlDocument htmlDocument = new HtmlDocument();
+            htmlDocument.LoadHtml(strHTML);
             // Only two levels are read: each top-level node becomes a paragraph of runs taken from
             // its direct children. Deeper markup collapses into InnerText, so nested formatting is
             // lost.
-            foreach (HtmlNode item in GetHTML.DocumentNode.ChildNodes)
+            foreach (HtmlNode item in htmlDocument.DocumentNode.ChildNodes)
             {
                 if (item.ChildNodes.Count > 0)
                 {

@@ -44,7 +44,7 @@ namespace AccountingCalendar.UserControls
 		public void ShowItem(ModelEvent modelEvent)
 		{
 			ModelEvent = modelEvent;
-			string headerUa = string.Empty;
+			string header = string.Empty;
 			string text = string.Empty;
 			string date = string.Empty; ;
 			// Masked fields show which parts repeat: a monthly event on the 5th reads
@@ -66,34 +66,34 @@ namespace AccountingCalendar.UserControls
 			// falls back to the Ukrainian ones.
 			if (App.Language.Equals(App.Languages[0]))
 			{
-				headerUa = date + "\n" + modelEvent.header_ru;
+				header = date + "\n" + modelEvent.header_ru;
 				// Tabs and line breaks are stripped before parsing, so only the markup decides
 				// where paragraphs split.
 				text = modelEvent.text_ru.ToString().Replace("\t", string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty);
 			}
 			else
 			{
-				headerUa = date + "\n" + modelEvent.header_ua;
+				header = date + "\n" + modelEvent.header_ua;
 				text = modelEvent.text_ua.ToString().Replace("\t", string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty);
 			}
-			txtHeader.Text = headerUa;
+			txtHeader.Text = header;
 			HtmlDocument htmlDoc = new HtmlDocument();
 			htmlDoc.LoadHtml(text);
 			// Only two levels of nodes are read: each child of a root node becomes its own
 			// paragraph, and anything nested deeper is flattened into that child's InnerText.
-			foreach (var rootNodes in htmlDoc.DocumentNode.ChildNodes)
+			foreach (var rootNode in htmlDoc.DocumentNode.ChildNodes)
 			{
-				if (rootNodes.ChildNodes.Count > 0)
+				if (rootNode.ChildNodes.Count > 0)
 				{
-					foreach (HtmlNode tagesNodes in rootNodes.ChildNodes)
+					foreach (HtmlNode tagNode in rootNode.ChildNodes)
 					{
 						Paragraph paragraph = default(Paragraph);
-						var run = new Run(tagesNodes.InnerText);
+						var run = new Run(tagNode.InnerText);
 						// Bold depends on the parent tag being "strong", while italic depends on
 						// the child's own tag being "em".
-						if (rootNodes.Name.Equals("strong"))
+						if (rootNode.Name.Equals("strong"))
 							run.FontWeight = FontWeights.Bold;
-						switch (tagesNodes.Name)
+						switch (tagNode.Name)
 						{
 							case "em":
 								run.FontStyle = FontStyles.Italic;
@@ -114,7 +114,7 @@ namespace AccountingCalendar.UserControls
 				{
 					// A root node without children, such as bare text, adds its own text as one
 					// paragraph.
-					Paragraph paragraph = new Paragraph(new Run(rootNodes.InnerText));
+					Paragraph paragraph = new Paragraph(new Run(rootNode.InnerText));
 					txtContent.Document.Blocks.Add(paragraph);
 				}
 			}
@@ -238,7 +238,7 @@ namespace AccountingCalendar.UserControls
 			ShowGridConfirm();
 		}
 
-		void AnimationShake_Completed(object sender, EventArgs e)
+		void AnimationMove_Completed(object sender, EventArgs e)
 		{
 			// Runs after the slide-out ends, so the entry leaves the list only once it is
 			// off-screen.
@@ -308,7 +308,7 @@ namespace AccountingCalendar.UserControls
 			thicknessAnimationMove.RepeatBehavior = new RepeatBehavior(1);
 			thicknessAnimationMove.FillBehavior = FillBehavior.HoldEnd;
 			// Only the margin animation triggers removal; the 100 ms fade ends earlier.
-			thicknessAnimationMove.Completed += AnimationShake_Completed;
+			thicknessAnimationMove.Completed += AnimationMove_Completed;
 
 			DoubleAnimation doubleAnimationOpacity = new DoubleAnimation();
 			doubleAnimationOpacity.From = 1;

@@ -66,13 +66,13 @@ namespace AccountingCalendar.UserControls
 
             var margin = control.gridNumbersContainer.Margin;
 
-            int from = (int)e.NewValue;
+            int value = (int)e.NewValue;
             // One row is skipped for the edit box, so value 5 gives a top margin of -144.
-            int to = (int)e.NewValue + 1;
+            int row = (int)e.NewValue + 1;
 
-            if (from >= control.MinValue && from <= control.MaxValue)
+            if (value >= control.MinValue && value <= control.MaxValue)
             {
-                margin.Top = -(24 * to);
+                margin.Top = -(24 * row);
 
                 // Starts from the current animated margin, so a new change continues from where
                 // the last slide is.

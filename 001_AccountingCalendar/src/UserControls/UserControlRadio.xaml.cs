@@ -62,11 +62,11 @@ namespace AccountingCalendar.UserControls
         {
             // Assumes the button content is a Canvas whose child 0 is the hover ellipse and child
             // 1 the icon path; the other handlers rely on the same layout.
-            var cont = (sender as Button).Content as Canvas;
+            var canvas = (sender as Button).Content as Canvas;
             if (WMP.settings.volume > 0) // => has sound
             {
                 // set mute
-                var path = cont.Children[1] as Path;
+                var path = canvas.Children[1] as Path;
                 // Only the geometry is copied from the resource path, so the button keeps its own
                 // fill and size.
                 var soundMute = FindResource("RadioSoundMute") as Path;
@@ -88,7 +88,7 @@ namespace AccountingCalendar.UserControls
             else
             {
                 // set sound on
-                var path = cont.Children[1] as Path;
+                var path = canvas.Children[1] as Path;
                 var soundOn = FindResource("RadioSoundOn") as Path;
                 path.Data = soundOn.Data;
 

@@ -505,9 +505,9 @@ namespace AccountingCalendar.UserControls
         private void Btn_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             Button button = sender as Button;
-            Ellipse tranceElipse = (button.Content as Canvas).Children[0] as Ellipse;
+            Ellipse ellipse = (button.Content as Canvas).Children[0] as Ellipse;
             SolidColorBrush solidColorBrush = button.FindResource("BrushWhiteSemiTransparent") as SolidColorBrush;
-            tranceElipse.Fill = solidColorBrush;
+            ellipse.Fill = solidColorBrush;
         }
         #endregion
 
@@ -518,9 +518,9 @@ namespace AccountingCalendar.UserControls
         private void Btn_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             Button button = sender as Button;
-            Ellipse tranceElipse = (button.Content as Canvas).Children[0] as Ellipse;
+            Ellipse ellipse = (button.Content as Canvas).Children[0] as Ellipse;
             SolidColorBrush solidColorBrush = button.FindResource("BrushTransparent") as SolidColorBrush;
-            tranceElipse.Fill = solidColorBrush;
+            ellipse.Fill = solidColorBrush;
         }
         #endregion
 

@@ -201,7 +201,7 @@ namespace AccountingCalendar.UserControls
             this.grdConfirm.Visibility = Visibility.Visible;
         }
 
-        private void AnimationShake_Completed(object sender, EventArgs e)
+        private void AnimationMove_Completed(object sender, EventArgs e)
         {
             // Items.Remove only works when the list is filled through Items, not through
             // ItemsSource.
@@ -228,19 +228,19 @@ namespace AccountingCalendar.UserControls
             btnEdit.IsEnabled = false;
             btnView.IsEnabled = false;
             DBConnect.DeleteTask(ModelTask);
-            ThicknessAnimation animationShake = new ThicknessAnimation();
-            animationShake.From = this.Margin;
+            ThicknessAnimation animationMove = new ThicknessAnimation();
+            animationMove.From = this.Margin;
             var margin = this.Margin;
             // This shifts the row right by its own width. For example, a margin of 0 and a width
             // of 300 end at Left = 300, fully past its slot.
             margin.Left += this.ActualWidth;
-            animationShake.To = margin;
-            animationShake.Duration = new Duration(TimeSpan.FromMilliseconds(200));
-            animationShake.AutoReverse = false;
-            animationShake.RepeatBehavior = new RepeatBehavior(1);
+            animationMove.To = margin;
+            animationMove.Duration = new Duration(TimeSpan.FromMilliseconds(200));
+            animationMove.AutoReverse = false;
+            animationMove.RepeatBehavior = new RepeatBehavior(1);
             // HoldEnd keeps the row shifted until Completed removes it from the list.
-            animationShake.FillBehavior = FillBehavior.HoldEnd;
-            animationShake.Completed += AnimationShake_Completed;
+            animationMove.FillBehavior = FillBehavior.HoldEnd;
+            animationMove.Completed += AnimationMove_Completed;
             DoubleAnimation animationOpacity = new DoubleAnimation();
             animationOpacity.From = 1;
             animationOpacity.To = 0;
@@ -250,7 +250,7 @@ namespace AccountingCalendar.UserControls
             animationOpacity.AutoReverse = false;
             animationOpacity.RepeatBehavior = new RepeatBehavior(1);
             this.BeginAnimation(OpacityProperty, animationOpacity);
-            this.BeginAnimation(MarginProperty, animationShake);
+            this.BeginAnimation(MarginProperty, animationMove);
         }
 
         private void Ellipse_MouseEnter(object sender, MouseEventArgs e)
@@ -279,9 +279,9 @@ namespace AccountingCalendar.UserControls
                 return;
             // The fade returns to the configured main color, which may differ from the Gray set in
             // XAML.
-            var colorGray = Properties.Settings.Default.ColorMainElements;
+            var colorMainElements = Properties.Settings.Default.ColorMainElements;
             
-            var colorAnimation = new ColorAnimation(System.Windows.Media.Colors.Black, colorGray, TimeSpan.FromMilliseconds(100));
+            var colorAnimation = new ColorAnimation(System.Windows.Media.Colors.Black, colorMainElements, TimeSpan.FromMilliseconds(100));
             var storyboard = new Storyboard();
             Storyboard.SetTarget(colorAnimation, path);
             Storyboard.SetTargetProperty(colorAnimation, new PropertyPath("Fill.Color"));
@@ -302,8 +302,8 @@ namespace AccountingCalendar.UserControls
             var btn = sender as Button;
             // Children[0] is the Ellipse. Resources are looked up from the button upward.
             var ellipse = (btn.Content as Canvas).Children[0] as Ellipse;
-            var brushGray = btn.FindResource("BrushWhiteSemiTransparent") as SolidColorBrush;
-            ellipse.Fill = brushGray;
+            var brushDown = btn.FindResource("BrushWhiteSemiTransparent") as SolidColorBrush;
+            ellipse.Fill = brushDown;
         }
 
         private void Btn_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)

@@ -82,11 +82,11 @@ namespace AccountingCalendar.UserControls
 		/// </summary>
 		private static void OnValueChanged(DependencyObject obj,DependencyPropertyChangedEventArgs e)
         {
-            UserControlTimePicker IC = obj as UserControlTimePicker;
-            (obj as UserControlTimePicker).hours.Value = ((TimeSpan)e.NewValue).Hours;
-            IC.minutes.Value = ((TimeSpan)e.NewValue).Minutes;
+            UserControlTimePicker picker = obj as UserControlTimePicker;
+            picker.hours.Value = ((TimeSpan)e.NewValue).Hours;
+            picker.minutes.Value = ((TimeSpan)e.NewValue).Minutes;
             // Two-digit padding, so 9 hours 5 minutes reads "09:05".
-            IC.txtValue.Text = ((TimeSpan)e.NewValue).Hours.ToString("D2") + ":" + ((TimeSpan)e.NewValue).Minutes.ToString("D2"); ;
+            picker.txtValue.Text = ((TimeSpan)e.NewValue).Hours.ToString("D2") + ":" + ((TimeSpan)e.NewValue).Minutes.ToString("D2");
         }
 
         /// <summary>
@@ -113,8 +113,8 @@ namespace AccountingCalendar.UserControls
                     value++;
                     // Each number takes 24 units of height, so the strip is shifted up by 24 times
                     // the index. A typed 7 becomes 8 and gives a top margin of -192.
-                    int Margin = -24 * value;
-                    Thickness thickness = new Thickness(0,Margin,0,0);
+                    int topMargin = -24 * value;
+                    Thickness thickness = new Thickness(0,topMargin,0,0);
                     hours.gridNumbersContainer.Margin = thickness;
                     hours.IsEditMode = false;
                     hours.Value = value;
@@ -149,8 +149,8 @@ namespace AccountingCalendar.UserControls
                 if (int.TryParse(hours.txtEdit.Text, out value))
                 {
                     value++;
-                    int Margin = -24 * value;
-                    Thickness thickness = new Thickness(0, Margin, 0, 0);
+                    int topMargin = -24 * value;
+                    Thickness thickness = new Thickness(0, topMargin, 0, 0);
                     hours.gridNumbersContainer.Margin = thickness;
                     hours.IsEditMode = false;
                     value -= 2;
@@ -182,8 +182,8 @@ namespace AccountingCalendar.UserControls
                 if (int.TryParse(minutes.txtEdit.Text, out value))
                 {
                     value++;
-                    int Margin = -24 * value;
-                    Thickness thickness = new Thickness(0, Margin, 0, 0);
+                    int topMargin = -24 * value;
+                    Thickness thickness = new Thickness(0, topMargin, 0, 0);
                     minutes.gridNumbersContainer.Margin = thickness;
                     minutes.IsEditMode = false;
                     minutes.Value = value;
@@ -215,8 +215,8 @@ namespace AccountingCalendar.UserControls
                 if (int.TryParse(minutes.txtEdit.Text, out value))
                 {
                     value++;
-                    int Margin = -24 * value;
-                    Thickness thickness = new Thickness(0, Margin, 0, 0);
+                    int topMargin = -24 * value;
+                    Thickness thickness = new Thickness(0, topMargin, 0, 0);
                     minutes.gridNumbersContainer.Margin = thickness;
                     minutes.IsEditMode = false;
                     value -= 2;

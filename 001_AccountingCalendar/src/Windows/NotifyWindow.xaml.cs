@@ -265,14 +265,14 @@ namespace AccountingCalendar.Windows
                 doubleAnimation.Duration = new Duration(TimeSpan.FromMilliseconds(200));
                 doubleAnimation.AutoReverse = false;
                 doubleAnimation.RepeatBehavior = new RepeatBehavior(1);
-                DoubleAnimation fadeOut = new DoubleAnimation();
-                fadeOut.From = 0;
-                fadeOut.To = 1;
-                fadeOut.Duration = new Duration(TimeSpan.FromMilliseconds(200));
-                fadeOut.AutoReverse = false;
-                fadeOut.RepeatBehavior = new RepeatBehavior(1);
+                DoubleAnimation fadeIn = new DoubleAnimation();
+                fadeIn.From = 0;
+                fadeIn.To = 1;
+                fadeIn.Duration = new Duration(TimeSpan.FromMilliseconds(200));
+                fadeIn.AutoReverse = false;
+                fadeIn.RepeatBehavior = new RepeatBehavior(1);
 
-                BeginAnimation(Window.OpacityProperty, fadeOut);
+                BeginAnimation(Window.OpacityProperty, fadeIn);
                 BeginAnimation(Window.LeftProperty, doubleAnimation);
             }
         }
@@ -318,14 +318,14 @@ namespace AccountingCalendar.Windows
                 {
                     // The task item is matched by Id. If no item matches, nothing is expanded and
                     // the tasks toggle is left unchanged, but the pop-up still closes.
-                    UserControlTaskItem uci = MainWindow.Instance.TasksWindow.
+                    UserControlTaskItem taskItem = MainWindow.Instance.TasksWindow.
                         itemsControl.Items.Cast<UserControlTaskItem>().Where(m => m.ModelTask.Id.Equals(this.ModelBase.Id)).FirstOrDefault();
 
                  
 
-                    if (uci != null)
+                    if (taskItem != null)
                     {
-                        uci.ExpandItem();                      
+                        taskItem.ExpandItem();                      
                         if (MainWindow.Instance.btnTasks.IsChecked == false)
                         {
                             MainWindow.Instance.btnTasks.IsChecked = true;
@@ -357,7 +357,7 @@ namespace AccountingCalendar.Windows
 
         private void btnRemind_MouseLeave(object sender, MouseEventArgs e)
         {
-            UnhightlightToolbarButton(sender as Button);
+            UnhighlightToolbarButton(sender as Button);
 
         }
 
@@ -369,7 +369,7 @@ namespace AccountingCalendar.Windows
             grdRemind.Visibility = Visibility.Visible;
         }
 
-        private static void UnhightlightToolbarButton(Button button)
+        private static void UnhighlightToolbarButton(Button button)
         {
             // The end color is fully transparent, so the highlight fades out rather than changing
             // to black.
@@ -428,7 +428,7 @@ namespace AccountingCalendar.Windows
             fadeOut.Duration = new Duration(TimeSpan.FromMilliseconds(200));
             fadeOut.AutoReverse = false;
             fadeOut.RepeatBehavior = new RepeatBehavior(1);
-            fadeOut.Completed += AnimationFadeOut_Completed1;
+            fadeOut.Completed += AnimationFadeOutRemind_Completed;
             BeginAnimation(Window.OpacityProperty, fadeOut);
             BeginAnimation(Window.LeftProperty, doubleAnimation);
         }
@@ -437,7 +437,7 @@ namespace AccountingCalendar.Windows
         /// This is the same restacking as the close path, but the window is not closed. It stays
         /// alive at opacity 0 so the snooze timer can show it again.
         /// </summary>
-        private void AnimationFadeOut_Completed1(object sender, EventArgs e)
+        private void AnimationFadeOutRemind_Completed(object sender, EventArgs e)
         {
             int index = WindowConnector.WindowsNotify.IndexOf(this);
             if (index > -1)
@@ -496,14 +496,14 @@ namespace AccountingCalendar.Windows
                 doubleAnimation.Duration = new Duration(TimeSpan.FromMilliseconds(200));
                 doubleAnimation.AutoReverse = false;
                 doubleAnimation.RepeatBehavior = new RepeatBehavior(1);
-                DoubleAnimation fadeOut = new DoubleAnimation();
-                fadeOut.From = 0;
-                fadeOut.To = 1;
-                fadeOut.Duration = new Duration(TimeSpan.FromMilliseconds(200));
-                fadeOut.AutoReverse = false;
-                fadeOut.RepeatBehavior = new RepeatBehavior(1);
+                DoubleAnimation fadeIn = new DoubleAnimation();
+                fadeIn.From = 0;
+                fadeIn.To = 1;
+                fadeIn.Duration = new Duration(TimeSpan.FromMilliseconds(200));
+                fadeIn.AutoReverse = false;
+                fadeIn.RepeatBehavior = new RepeatBehavior(1);
 
-                BeginAnimation(Window.OpacityProperty, fadeOut);
+                BeginAnimation(Window.OpacityProperty, fadeIn);
                 BeginAnimation(Window.LeftProperty, doubleAnimation);
             }));
 
