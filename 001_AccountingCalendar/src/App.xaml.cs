@@ -66,7 +66,6 @@ namespace AccountingCalendar
                 }
        
                 var target = NLog.LogManager.Configuration.FindTargetByName("fullLog") as NLog.Targets.FileTarget;
-                _ = target.FileName;
                 // Plain concatenation, so the folder path has to end with a separator.
                 target.FileName = AppDataStorage.UserRoamingDataFolder + "full.log";
 
@@ -201,20 +200,14 @@ namespace AccountingCalendar
                                 }
                             }
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
-                            string t = "TEST: " + ex.Message;
-                            if (ex.InnerException != null)
-                                t += "\n" + ex.InnerException.Message;
                         }
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string t = "TEST: " + ex.Message;
-                if (ex.InnerException != null)
-                    t += "\n" + ex.InnerException.Message;
             }
         }
 

@@ -112,7 +112,7 @@ namespace AccountingCalendar
             {
                 // Takes the first City element; a reply without one throws instead of returning
                 // null.
-                city = XDocument.Parse(client.DownloadString(strURI)).Descendants("City").Select(n => n).FirstOrDefault().Value;
+                city = XDocument.Parse(client.DownloadString(strURI)).Descendants("City").FirstOrDefault().Value;
             }
 
             return city;
@@ -130,21 +130,20 @@ namespace AccountingCalendar
             using(WebClient client = new WebClient())
             {
                 var xDocWeather = XDocument.Parse(client.DownloadString(strURI));
-                lstWeather = new List<ModelWeather>();
 
                 // One ModelWeather is built per time element, in feed order; a missing attribute
                 // on any day throws and discards the whole list.
-                foreach (var day in xDocWeather.Descendants("time").Select(n => n))
+                foreach (var day in xDocWeather.Descendants("time"))
                 {
                     // The day attribute is parsed with the current culture, unlike the numeric
                     // values.
                     var date = Convert.ToDateTime(day.Attribute("day").Value);
-                    var temperatureDay = Convert.ToDouble(day.Descendants("temperature").Select(n => n).FirstOrDefault().Attribute("day").Value, CultureInfo.InvariantCulture);
-                    var temperatureNight = Convert.ToDouble(day.Descendants("temperature").Select(n => n).FirstOrDefault().Attribute("night").Value, CultureInfo.InvariantCulture);
-                    var iconName = day.Descendants("symbol").Select(n => n).FirstOrDefault().Attribute("var").Value;
+                    var temperatureDay = Convert.ToDouble(day.Descendants("temperature").FirstOrDefault().Attribute("day").Value, CultureInfo.InvariantCulture);
+                    var temperatureNight = Convert.ToDouble(day.Descendants("temperature").FirstOrDefault().Attribute("night").Value, CultureInfo.InvariantCulture);
+                    var iconName = day.Descendants("symbol").FirstOrDefault().Attribute("var").Value;
                     var iconUrl = "http://openweathermap.org/img/w/" + iconName + ".png";
-                    var windSpeed = Convert.ToDouble(day.Descendants("windSpeed").Select(n => n).FirstOrDefault().Attribute("mps").Value, CultureInfo.InvariantCulture);
-                    var humidity = Convert.ToInt32(day.Descendants("humidity").Select(n => n).FirstOrDefault().Attribute("value").Value, CultureInfo.InvariantCulture);
+                    var windSpeed = Convert.ToDouble(day.Descendants("windSpeed").FirstOrDefault().Attribute("mps").Value, CultureInfo.InvariantCulture);
+                    var humidity = Convert.ToInt32(day.Descendants("humidity").FirstOrDefault().Attribute("value").Value, CultureInfo.InvariantCulture);
 
                     var weather = new ModelWeather(date, temperatureDay, temperatureNight, iconUrl, windSpeed, humidity);
 

@@ -315,9 +315,7 @@ namespace AccountingCalendar
                                 {
                                     if (window.Left < Left && Stick == StickWindowEnum.Left)
                                     {
-                                        var plus = this.Width;
-                                        var currentWindow = window;
-                                        currentWindow.Left += plus;
+                                        window.Left += this.Width;
                                     }
                                 }
                             }

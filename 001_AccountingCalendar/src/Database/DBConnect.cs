@@ -115,7 +115,6 @@ namespace AccountingCalendar.Database
 
         private static void Connection_StateChange(object sender, StateChangeEventArgs e)
         {
-            ConnectionState connectionState = e.CurrentState;
         }
 
         /// <summary>
@@ -157,7 +156,7 @@ namespace AccountingCalendar.Database
                 {
                     // Only the value 1 counts as manually added. Any other stored value reads as
                     // false.
-                    bool isManuallyAdded = Convert.ToInt32(reader["IS_MANUALLY_ADDED"]) == 1 ? true : false;
+                    bool isManuallyAdded = Convert.ToInt32(reader["IS_MANUALLY_ADDED"]) == 1;
                     var evnt = new ModelEvent(Convert.ToDateTime(reader["EVENT_DATE"]),
                                               reader["HEADER_UA"].ToString(),
                                               reader["HEADER_RU"].ToString(),
@@ -218,7 +217,7 @@ namespace AccountingCalendar.Database
                 using (var reader = command.ExecuteReader())
                 while (reader.Read())
                 {
-                    bool isManuallyAdded = Convert.ToInt32(reader["IS_MANUALLY_ADDED"]) == 1 ? true : false;
+                    bool isManuallyAdded = Convert.ToInt32(reader["IS_MANUALLY_ADDED"]) == 1;
                     var evnt = new ModelEvent(Convert.ToDateTime(reader["EVENT_DATE"]),
                                               reader["HEADER_UA"].ToString(),
                                               reader["HEADER_RU"].ToString(),
@@ -275,7 +274,7 @@ namespace AccountingCalendar.Database
                 using (var reader = command.ExecuteReader())
                 while (reader.Read())
                 {
-                    bool isManuallyAdded = Convert.ToInt32(reader["IS_MANUALLY_ADDED"]) == 1 ? true : false;
+                    bool isManuallyAdded = Convert.ToInt32(reader["IS_MANUALLY_ADDED"]) == 1;
                     var evnt = new ModelEvent(Convert.ToDateTime(reader["EVENT_DATE"]),
                                               reader["HEADER_UA"].ToString(),
                                               reader["HEADER_RU"].ToString(),

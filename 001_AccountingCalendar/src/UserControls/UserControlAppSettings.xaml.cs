@@ -179,7 +179,6 @@ namespace AccountingCalendar.UserControls
             Color endColor = new Color() { A = 0, R = 0, G = 0, B = 0 };
 
             Color startColor = (ellipse.Fill as SolidColorBrush).Color;
-            Color startColor2 = (Color)ellipse.FindResource("ColorWhiteSemiTransparent");
 
             var animationMouseOver = new ColorAnimation(startColor, endColor, TimeSpan.FromMilliseconds(100));
 

@@ -112,12 +112,12 @@ namespace AccountingCalendar.UserControls
                 strHeader = strEventDate + "\n" + modelEvent.header_ru;
                 // Tabs and line breaks are stripped before parsing so that whitespace between tags
                 // does not turn into text nodes.
-                strHTML = modelEvent.text_ru.ToString().Replace("\t", string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty);                
+                strHTML = modelEvent.text_ru.Replace("\t", string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty);                
             }
             else
             {
                 strHeader = strEventDate + "\n" + modelEvent.header_ua;
-                strHTML = modelEvent.text_ua.ToString().Replace("\t", string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty);
+                strHTML = modelEvent.text_ua.Replace("\t", string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty);
             }
             
             txtHeader.Text = strHeader;

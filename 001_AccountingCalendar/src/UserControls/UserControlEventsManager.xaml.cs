@@ -80,7 +80,6 @@ namespace AccountingCalendar.UserControls
         private void Ellipse_MouseEnter(object sender, MouseEventArgs e)
         {
             Ellipse ellipse = sender as Ellipse;
-            DependencyObject parent = VisualTreeHelper.GetParent(ellipse);
             Path path = (VisualTreeHelper.GetChild(VisualTreeHelper.GetParent(ellipse), 1) as Grid).Children[0] as Path;
 
             var fromColor = (path.Fill as SolidColorBrush).Color;
@@ -125,17 +124,10 @@ namespace AccountingCalendar.UserControls
 
         private void Path_MouseEnter(object sender, MouseEventArgs e)
         {
-            Path path = sender as Path;
-            Grid grid = VisualTreeHelper.GetParent(VisualTreeHelper.GetParent(path)) as Grid;
-            // These handlers only locate the ellipse and change nothing.
-            Ellipse ellipse = (VisualTreeHelper.GetParent(grid) as Canvas).Children[0] as Ellipse;
         }
 
         private void Path_MouseLeave(object sender, MouseEventArgs e)
         {
-            Path path = sender as Path;
-            Grid grid = VisualTreeHelper.GetParent(VisualTreeHelper.GetParent(path)) as Grid;
-            Ellipse ellipse = (VisualTreeHelper.GetParent(grid) as Canvas).Children[0] as Ellipse;            
         }
         #endregion
 

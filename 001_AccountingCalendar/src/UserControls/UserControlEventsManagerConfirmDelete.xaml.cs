@@ -120,20 +120,10 @@ namespace AccountingCalendar.UserControls
 
         private void Path_MouseEnter(object sender, MouseEventArgs e)
         {
-            Path path = sender as Path;
-
-            DependencyObject parent = VisualTreeHelper.GetParent(path);
-            Canvas canvas = parent as Canvas;
-            Ellipse ellipse = canvas.Children[0] as Ellipse;
         }
 
         private void Path_MouseLeave(object sender, MouseEventArgs e)
         {
-            Path path = sender as Path;
-
-            DependencyObject parent = VisualTreeHelper.GetParent(path);
-            Canvas canvas = parent as Canvas;
-            Ellipse ellipse = canvas.Children[0] as Ellipse;
         }
 
         private void Btn_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -46,7 +46,7 @@ namespace AccountingCalendar.UserControls
 			ModelEvent = modelEvent;
 			string header = string.Empty;
 			string text = string.Empty;
-			string date = string.Empty; ;
+			string date = string.Empty;
 			// Masked fields show which parts repeat: a monthly event on the 5th reads
 			// "****-**-05", a yearly one on 5 March reads "****-03-05". Any other repeat value
 			// leaves the date empty.
@@ -69,12 +69,12 @@ namespace AccountingCalendar.UserControls
 				header = date + "\n" + modelEvent.header_ru;
 				// Tabs and line breaks are stripped before parsing, so only the markup decides
 				// where paragraphs split.
-				text = modelEvent.text_ru.ToString().Replace("\t", string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty);
+				text = modelEvent.text_ru.Replace("\t", string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty);
 			}
 			else
 			{
 				header = date + "\n" + modelEvent.header_ua;
-				text = modelEvent.text_ua.ToString().Replace("\t", string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty);
+				text = modelEvent.text_ua.Replace("\t", string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty);
 			}
 			txtHeader.Text = header;
 			HtmlDocument htmlDoc = new HtmlDocument();
@@ -87,7 +87,6 @@ namespace AccountingCalendar.UserControls
 				{
 					foreach (HtmlNode tagNode in rootNode.ChildNodes)
 					{
-						Paragraph paragraph = default(Paragraph);
 						var run = new Run(tagNode.InnerText);
 						// Bold depends on the parent tag being "strong", while italic depends on
 						// the child's own tag being "em".
@@ -102,7 +101,7 @@ namespace AccountingCalendar.UserControls
 								run.FontStyle = FontStyles.Normal;
 								break;
 						}
-						paragraph = new Paragraph(run);
+						Paragraph paragraph = new Paragraph(run);
 						paragraph.LineHeight = 1;
 						paragraph.Margin = new Thickness(0);
 						// Children whose text is empty, such as line-break tags, add no paragraph.
@@ -167,13 +166,6 @@ namespace AccountingCalendar.UserControls
 
 		private void HighlightItem()
 		{
-			Color colorFrom = new Color
-			{
-				A = 0,
-				B = 0,
-				G = 0,
-				R = 0
-			};
 			// Uses the resource colour with its alpha forced to 128, so the highlight strength
 			// does not depend on the resource's own alpha.
 			Color colorTo = (Color)FindResource("ColorBlackSemiTransparent200");
@@ -323,8 +315,7 @@ namespace AccountingCalendar.UserControls
 
 		private void Ellipse_MouseEnter(object sender, MouseEventArgs e)
 		{
-			Ellipse ellipse = sender as System.Windows.Shapes.Ellipse;
-			var parent = VisualTreeHelper.GetParent(ellipse);
+			Ellipse ellipse = sender as Ellipse;
 			// Index 1 is the Path drawn inside the same Canvas, after the Ellipse at index 0.
 			Path path = VisualTreeHelper.GetChild(VisualTreeHelper.GetParent(ellipse), 1) as Path;
 			Color colorFrom = (path.Fill as SolidColorBrush).Color;
@@ -357,16 +348,10 @@ namespace AccountingCalendar.UserControls
 
 		private void Path_MouseEnter(object sender, MouseEventArgs e)
 		{
-			Path path = sender as Path;
-			Canvas canvas = VisualTreeHelper.GetParent(path) as Canvas;
-			Ellipse ellipse = canvas.Children[0] as Ellipse;
 		}
 
 		private void Path_MouseLeave(object sender, MouseEventArgs e)
 		{
-			Path path = sender as Path;
-			Canvas canvas = VisualTreeHelper.GetParent(path) as Canvas;
-			Ellipse ellipse = canvas.Children[0] as Ellipse;
 		}
 
 		void Btn_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)

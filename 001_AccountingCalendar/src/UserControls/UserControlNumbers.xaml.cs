@@ -14,11 +14,11 @@ namespace AccountingCalendar.UserControls
         /// rejected and reverted.
         /// </summary>
         public static readonly DependencyProperty MinValueProperty = DependencyProperty.Register("MinValue", typeof(int),
-                                                               typeof(UserControlSlideNumbers), new PropertyMetadata((int)0));
+                                                               typeof(UserControlSlideNumbers), new PropertyMetadata(0));
         public static readonly DependencyProperty MaxValueProperty = DependencyProperty.Register("MaxValue", typeof(int),
-                                                               typeof(UserControlSlideNumbers), new PropertyMetadata((int)0));
+                                                               typeof(UserControlSlideNumbers), new PropertyMetadata(0));
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(int),
-                                                                  typeof(UserControlSlideNumbers), new PropertyMetadata((int)0, new PropertyChangedCallback(ValueChanged)));
+                                                                  typeof(UserControlSlideNumbers), new PropertyMetadata(0, new PropertyChangedCallback(ValueChanged)));
 
         public UserControlTimePicker UserControlTimePicker { get; set; }
         public bool IsEditMode { get; set; }

@@ -207,9 +207,6 @@ namespace AccountingCalendar.UserControls
 
             // get path/rect
             var parent = VisualTreeHelper.GetParent(ellipse);
-            // Repeats the same call, so parent stays the ellipse's direct parent, taken as the
-            // Canvas holding the icon at index 1.
-            parent = VisualTreeHelper.GetParent(ellipse);
 
             Shape child = null;
 
@@ -246,7 +243,6 @@ namespace AccountingCalendar.UserControls
 
             // get path/rect
             var parent = VisualTreeHelper.GetParent(ellipse);
-            parent = VisualTreeHelper.GetParent(ellipse);
 
             Shape child = null;
 

@@ -125,7 +125,6 @@ namespace AccountingCalendar.UserControls
         private void Ellipse_MouseEnter(object sender, MouseEventArgs e)
         {
             Ellipse ellipse = sender as Ellipse;
-            Canvas canvas = VisualTreeHelper.GetParent(ellipse) as Canvas;
             // Child index 1 is the Path because the XAML declares the Ellipse first and the Path
             // second in each button's Canvas. Reordering them breaks this lookup and the one in
             // Ellipse_MouseLeave.
@@ -186,16 +185,10 @@ namespace AccountingCalendar.UserControls
         #region MouseEnter, MouseLeave
         private void Path_MouseEnter(object sender, MouseEventArgs e)
         {
-            Path path = sender as Path;
-            Canvas canvas = VisualTreeHelper.GetParent(path) as Canvas;
-            Ellipse ellipse = canvas.Children[0] as Ellipse;
         }
 
         private void Path_MouseLeave(object sender, MouseEventArgs e)
         {
-            Path path = sender as Path;
-            Canvas canvas = VisualTreeHelper.GetParent(path) as Canvas;
-            Ellipse ellipse = canvas.Children[0] as Ellipse;
         }
         #endregion
 

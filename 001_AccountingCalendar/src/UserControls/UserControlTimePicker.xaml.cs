@@ -236,7 +236,6 @@ namespace AccountingCalendar.UserControls
         {
             Path path = ((((sender as ContentControl).Content as Grid).Children[0] as Path));
 
-            Color color = (path.Fill as SolidColorBrush).Color;
             Color colorFinal = (Color)(sender as FrameworkElement).FindResource("ColorBlackSemiTransparent");
 
             // The fill always starts from black rather than its current color, so leaving the
@@ -256,7 +255,6 @@ namespace AccountingCalendar.UserControls
 
             Path path = ((((sender as ContentControl).Content as Grid).Children[0] as Path));
 
-            Color color = (path.Fill as SolidColorBrush).Color;
             Color colorFinal = (Color)(sender as FrameworkElement).FindResource("ColorBlackSemiTransparent");
 
             ColorAnimation colorAnimation = new ColorAnimation(colorFinal,Colors.Black, TimeSpan.FromMilliseconds(100));

@@ -154,11 +154,8 @@ namespace AccountingCalendar.UserControls
 
         private void HighlightItem()
         {
-            Color color = new Color();
-            color.A = color.B = color.G = color.R = 0;
-
             // The highlight color is drawn at half opacity: alpha 128 out of 255.
-            color = Settings.Default.ColorHighlight;
+            Color color = Settings.Default.ColorHighlight;
             color.A = 128;
 
             this.Background = new SolidColorBrush(color);

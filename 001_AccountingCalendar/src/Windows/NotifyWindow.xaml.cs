@@ -132,10 +132,9 @@ namespace AccountingCalendar.Windows
 
         private void btnClose_MouseEnter(object sender, MouseEventArgs e)
         {
-            Button btn = sender as Button;
             // The close icon Path is the first child of the button's Canvas, following the XAML
             // order.
-            Path path = (btnClose.Content as Canvas).Children[0] as Path; ;
+            Path path = (btnClose.Content as Canvas).Children[0] as Path;
 
             ColorAnimation animation = new ColorAnimation(
          ((path.Fill as SolidColorBrush).Color),
@@ -153,8 +152,7 @@ namespace AccountingCalendar.Windows
 
         private void btnClose_MouseLeave(object sender, MouseEventArgs e)
         {
-            Button btn = sender as Button;
-            Path path = (btnClose.Content as Canvas).Children[0] as Path; ;
+            Path path = (btnClose.Content as Canvas).Children[0] as Path;
             ColorAnimation animation = new ColorAnimation(
          ((path.Fill as SolidColorBrush).Color),
          Properties.Settings.Default.ColorMainElements,
@@ -230,8 +228,6 @@ namespace AccountingCalendar.Windows
                 // sits above it, slides down by this window's Height. For example, windows at 950
                 // and 860 move to 1040 and 950.
                 for (int i=index;i< WindowConnector.WindowsNotify.Count;i++) {
-                    Rect workingArea = SystemParameters.WorkArea;                
-           
                     DoubleAnimation doubleAnimation = new DoubleAnimation();
                     doubleAnimation.From = WindowConnector.WindowsNotify[i].Top;
                     doubleAnimation.To = WindowConnector.WindowsNotify[i].Top + Height;
@@ -414,8 +410,6 @@ namespace AccountingCalendar.Windows
             timer.Elapsed += Timer_Elapsed;
             timer.Enabled = true;
 
-            Rect workingArea = SystemParameters.WorkArea;
-
             DoubleAnimation doubleAnimation = new DoubleAnimation();
             doubleAnimation.From = Left;
             doubleAnimation.To = Left + Width;
@@ -445,8 +439,6 @@ namespace AccountingCalendar.Windows
                 WindowConnector.NotifyTop += Height;
                 for (int i = index; i < WindowConnector.WindowsNotify.Count; i++)
                 {
-                    Rect workingArea = SystemParameters.WorkArea;
-
                     DoubleAnimation doubleAnimation = new DoubleAnimation();
                     doubleAnimation.From = WindowConnector.WindowsNotify[i].Top;
                     doubleAnimation.To = WindowConnector.WindowsNotify[i].Top + Height;
@@ -513,7 +505,6 @@ namespace AccountingCalendar.Windows
         private void Ellipse_MouseEnter(object sender, MouseEventArgs e)
         {
             Ellipse ellipse = sender as Ellipse;
-            var parent = System.Windows.Media.VisualTreeHelper.GetParent(ellipse);
             // Index 1 is the Path, because the Ellipse is declared first in each Canvas.
             Path path = System.Windows.Media.VisualTreeHelper.GetChild(
                System.Windows.Media.VisualTreeHelper.GetParent(ellipse), 1) as Path;
@@ -533,21 +524,14 @@ namespace AccountingCalendar.Windows
         }
         private void Path_MouseEnter(object sender, MouseEventArgs e)
         {
-            Path path = sender as Path;
-            var parent = System.Windows.Media.VisualTreeHelper.GetParent(path);
-            var ellipse = (System.Windows.Media.VisualTreeHelper.GetParent(path) as Canvas).Children[0] ;
         }
         private void Path_MouseLeave(object sender, MouseEventArgs e)
         {
-            Path path = sender as Path;
-            var parent = System.Windows.Media.VisualTreeHelper.GetParent(path);
-            var ellipse = (System.Windows.Media.VisualTreeHelper.GetParent(path) as Canvas).Children[0];
         }
 
         private void Ellipse_MouseLeave(object sender, MouseEventArgs e)
         {
             Ellipse ellipse = sender as Ellipse;
-            var parent = System.Windows.Media.VisualTreeHelper.GetParent(ellipse);
             Path path = (System.Windows.Media.VisualTreeHelper.GetParent(ellipse) as Canvas).Children[1] as Path;
             // When the pointer leaves the ellipse onto the icon drawn inside it, the hit test
             // finds the Path and the highlight is kept.
