@@ -28,10 +28,10 @@ namespace AccountingCalendar.Converters
 
                     // All events are reloaded from the database on every conversion, so each
                     // calendar cell binding performs its own query.
-                    List<ModelEvent> modelEvent = AccountingCalendar.Database.DBConnect.GetEvents();
+                    List<ModelEvent> modelEvents = AccountingCalendar.Database.DBConnect.GetEvents();
                     // One-off match needs the same year, month and day; the repeat type is not
                     // checked here, so any stored date matches itself.
-                    foreach (ModelEvent model in modelEvent)
+                    foreach (ModelEvent model in modelEvents)
                     {
                         if (model.event_date.Year == date.Year)
                         {
@@ -47,7 +47,7 @@ namespace AccountingCalendar.Converters
                     }
                     // A monthly event matches every month on the same day number; an event on the
                     // 31st never shows in shorter months.
-                    var foundItemsMonthly = from item in modelEvent
+                    var foundItemsMonthly = from item in modelEvents
                                             where item.event_repeat == list_event_repeat.monthly
                                             where item.event_date.Day == date.Day
                                             select item;
@@ -59,7 +59,7 @@ namespace AccountingCalendar.Converters
 
                     // A yearly event matches the same day and month in any year, so a 29 February
                     // event only shows in leap years.
-                    var foundItemsYearly = from item in modelEvent
+                    var foundItemsYearly = from item in modelEvents
                                            where item.event_repeat == list_event_repeat.yearly
                                            where item.event_date.Day == date.Day
                                            where item.event_date.Month == date.Month

@@ -32,8 +32,8 @@ namespace AccountingCalendar.Converters
 
                     // Loaded on every call, so the result follows the database contents at the
                     // time the cell is bound.
-                    List<ModelEvent> modelEvent = AccountingCalendar.Database.DBConnect.GetEvents();
-                    foreach (ModelEvent model in modelEvent)
+                    List<ModelEvent> modelEvents = AccountingCalendar.Database.DBConnect.GetEvents();
+                    foreach (ModelEvent model in modelEvents)
                     {
                         if (model.event_date.Year == date.Year)
                         {
@@ -49,7 +49,7 @@ namespace AccountingCalendar.Converters
 
                     // Monthly events match on day number alone, whatever month and year the event
                     // was stored with.
-                    var foundItemsMonthly = from item in modelEvent
+                    var foundItemsMonthly = from item in modelEvents
                                             where item.event_repeat == list_event_repeat.monthly
                                             where item.event_date.Day == date.Day
                                             select item;
@@ -60,7 +60,7 @@ namespace AccountingCalendar.Converters
                     }
 
                     // Yearly events match on day and month, ignoring the stored year.
-                    var foundItemsYearly = from item in modelEvent
+                    var foundItemsYearly = from item in modelEvents
                                            where item.event_repeat == list_event_repeat.yearly
                                            where item.event_date.Day == date.Day
                                            where item.event_date.Month == date.Month

@@ -48,9 +48,9 @@ namespace AccountingCalendar.UserControls
                     // Events are ordered by event_date, year included, even for monthly and yearly
                     // repeats.
                     lstModelEvents.Sort((x, y) => DateTime.Compare(x.event_date, y.event_date));
-                    foreach (var modelDay in lstModelEvents)
+                    foreach (var modelEvent in lstModelEvents)
                     {
-                        UserControlEventsManagerItem item = new UserControlEventsManagerItem(modelDay);
+                        UserControlEventsManagerItem item = new UserControlEventsManagerItem(modelEvent);
                         //add user control in list
                         itemsControl.Items.Add(item);
                     }

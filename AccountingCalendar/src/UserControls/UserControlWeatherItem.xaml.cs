@@ -55,8 +55,8 @@ namespace AccountingCalendar.UserControls
 
             // Only the date parts are compared, so the time of day in the model does not matter.
             DateTime now = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
-            DateTime today = new DateTime(modelWeather.time.Year, modelWeather.time.Month, modelWeather.time.Day);
-            if (today.Equals(now))
+            DateTime weatherDay = new DateTime(modelWeather.time.Year, modelWeather.time.Month, modelWeather.time.Day);
+            if (weatherDay.Equals(now))
             {
                 ExpandItem();
             }
